@@ -1,0 +1,19 @@
+/*
+ * Implements IBuildHelpers by returning the master language selector's Language as an untyped
+ * object.
+ */
+using EPiServer;
+using FenbeRio.Common;
+using EPiServer.ServiceLocation;
+using EPiServer.Core;
+
+namespace Garveno.Translate
+{
+    public class BuildHelper : IBuildHelpers
+    {
+        public object GetMasterLanguage()
+        {
+            return LanguageSelector.MasterLanguage().Language;
+        }
+    }
+}
