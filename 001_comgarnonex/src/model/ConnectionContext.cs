@@ -8,6 +8,7 @@ using Xstream.Core;
 using com.garnonex.service.Event.stubs;
 using System.Collections;
 using com.garnonex.util;
+using com.garnonex.storage.service;
 using System.Xml.Serialization;
 
 namespace com.garnonex.model

@@ -1,5 +1,6 @@
 using System;
 using com.garnonex.model.Event;
+using com.garnonex.model.enm;
 using System.Xml;
 namespace com.garnonex.model.Event
 {

@@ -1,0 +1,116 @@
+// Stand-in for the EPiServer CMS host (not the real product): EPiServer.Logging, writing through
+// log4net.
+using System;
+
+namespace EPiServer.Logging
+{
+    public enum Level
+    {
+        Trace,
+        Debug,
+        Information,
+        Warning,
+        Error,
+        Critical
+    }
+
+    public interface ILogger
+    {
+        bool IsEnabled(Level level);
+        void Log(Level level, string message, Exception exception);
+    }
+
+    public static class LoggerExtensions
+    {
+        public static void Log(this ILogger logger, Level level, string message)
+        {
+            logger.Log(level, message, null);
+        }
+
+        public static void Debug(this ILogger logger, string message)
+        {
+            logger.Log(Level.Debug, message, null);
+        }
+
+        public static void Information(this ILogger logger, string message)
+        {
+            logger.Log(Level.Information, message, null);
+        }
+
+        public static void Warning(this ILogger logger, string message)
+        {
+            logger.Log(Level.Warning, message, null);
+        }
+
+        public static void Error(this ILogger logger, string message)
+        {
+            logger.Log(Level.Error, message, null);
+        }
+
+        public static void Error(this ILogger logger, string message, Exception exception)
+        {
+            logger.Log(Level.Error, message, exception);
+        }
+
+        public static void Critical(this ILogger logger, string message)
+        {
+            logger.Log(Level.Critical, message, null);
+        }
+
+        public static void Critical(this ILogger logger, string message, Exception exception)
+        {
+            logger.Log(Level.Critical, message, exception);
+        }
+    }
+
+    public class LogManager
+    {
+        public static LogManager Instance { get; } = new LogManager();
+
+        public static ILogger GetLogger(Type type)
+        {
+            return new Log4NetLogger(log4net.LogManager.GetLogger(type));
+        }
+
+        public ILogger GetLogger(string name)
+        {
+            return new Log4NetLogger(log4net.LogManager.GetLogger(typeof(LogManager).Assembly, name));
+        }
+
+        private class Log4NetLogger : ILogger
+        {
+            private readonly log4net.ILog _log;
+
+            public Log4NetLogger(log4net.ILog log)
+            {
+                _log = log;
+            }
+
+            public bool IsEnabled(Level level)
+            {
+                switch (level)
+                {
+                    case Level.Trace:
+                    case Level.Debug: return _log.IsDebugEnabled;
+                    case Level.Information: return _log.IsInfoEnabled;
+                    case Level.Warning: return _log.IsWarnEnabled;
+                    case Level.Error: return _log.IsErrorEnabled;
+                    default: return _log.IsFatalEnabled;
+                }
+            }
+
+            public void Log(Level level, string message, Exception exception)
+            {
+                switch (level)
+                {
+                    case Level.Trace:
+                    case Level.Debug: _log.Debug(message, exception); break;
+                    case Level.Information: _log.Info(message, exception); break;
+                    case Level.Warning: _log.Warn(message, exception); break;
+                    case Level.Error: _log.Error(message, exception); break;
+                    default: _log.Fatal(message, exception); break;
+                }
+            }
+        }
+    }
+}
