@@ -58,14 +58,15 @@ namespace com.garnonex.service.Event {
 
         private void handleMessage(Message message) {
 
-            // The body is parsed as XML into an event, and the event's own methods are scanned by
-            // reflection.
+            // The body is parsed as XML into an event, and the receiver's methods are scanned by
+            // reflection for the one that takes the event's type.
             IEvent theEvent = AbsEvent.fromXml(message.getBody());
 
-            MethodInfo[] methods = theEvent.GetType().GetMethods();
+            MethodInfo[] methods = this.receiver.GetType().GetMethods();
             foreach (MethodInfo method in methods) {
                 // Only the first matching method is invoked; the break stops the scan after it.
-                if (method.GetParameters()[0] is IEvent) {
+                ParameterInfo[] parameters = method.GetParameters();
+                if (parameters.Length == 1 && parameters[0].ParameterType == theEvent.GetType()) {
                     Object[] mParams = new Object[1];
                     mParams[0] = theEvent;
                     try

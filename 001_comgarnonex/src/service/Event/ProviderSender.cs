@@ -8,9 +8,7 @@ using com.garnonex.model.Event;
 using com.garnonex.model.Event.producer;
 using com.garnonex.model.Event.provider;
 using com.garnonex.queue.service;
-using com.garnonex.queue.service.bean;
 using com.garnonex.storage.service;
-using com.garnonex.utility;
 using com.garnonex.model;
 using com.garnonex.provider;
 
