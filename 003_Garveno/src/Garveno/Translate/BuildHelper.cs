@@ -11,6 +11,9 @@ namespace Garveno.Translate
 {
     public class BuildHelper : IBuildHelpers
     {
+        /// <summary>
+        /// Returns the master language code from the EPiServer language selector.
+        /// </summary>
         public object GetMasterLanguage()
         {
             return LanguageSelector.MasterLanguage().Language;

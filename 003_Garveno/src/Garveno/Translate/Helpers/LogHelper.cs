@@ -9,6 +9,7 @@ namespace Garveno.Translate.Helpers
     {
         public static IMyLogger GetLogger()
         {
+            // Every call creates a new logger under the "Garveno" name.
             return new Log4NetLogger("Garveno");
         }
     }
