@@ -1,7 +1,6 @@
 // Replacement for the cloud queue client (com.garnonex.queue): a queue is a folder named by its endpoint
 // under a local root, one file a message, received oldest first and deleted on delete.
 using System;
-using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;

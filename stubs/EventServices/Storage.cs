@@ -10,8 +10,6 @@ namespace com.garnonex.storage.service
     {
         private readonly string root;
         private string bucket;
-        private string localSourceDirectory;
-        private string localTargetDirectory;
 
         /// <summary>The root folder is the app setting GARNONEX_STORAGE_ROOT, else "storage" in the working folder.</summary>
         public StorageClientService(string root = null)
@@ -25,9 +23,9 @@ namespace com.garnonex.storage.service
 
         public void setStorageBucket(string bucket) { this.bucket = bucket; }
 
-        public void setDefaultLocalSourceDirectory(string dir) { localSourceDirectory = dir; }
+        public void setDefaultLocalSourceDirectory(string dir) { }
 
-        public void setDefaultLocalTargetDirectory(string dir) { localTargetDirectory = dir; }
+        public void setDefaultLocalTargetDirectory(string dir) { }
 
         /// <summary>Where a key of the current bucket lies on this machine.</summary>
         public string getObjectPath(string key)
@@ -39,25 +37,27 @@ namespace com.garnonex.storage.service
 
         public void uploadObject(string key, string sourceFilePath) { File.Copy(sourceFilePath, getObjectPath(key), true); }
 
+        private void uploadBytes(string key, byte[] bytes) { File.WriteAllBytes(getObjectPath(key), bytes); }
+
         public void uploadAsset(string assetId, string fileExt, string sourceFilePath) { uploadObject(Key("assets", assetId, fileExt), sourceFilePath); }
 
-        public void uploadAsset(string assetId, string fileExt, byte[] bytes) { File.WriteAllBytes(getObjectPath(Key("assets", assetId, fileExt)), bytes); }
+        public void uploadAsset(string assetId, string fileExt, byte[] bytes) { uploadBytes(Key("assets", assetId, fileExt), bytes); }
 
         public void uploadSupportAsset(string id, string fileExt, string sourceFilePath) { uploadObject(Key("supportassets", id, fileExt), sourceFilePath); }
 
-        public void uploadSupportAsset(string id, string fileExt, byte[] bytes) { File.WriteAllBytes(getObjectPath(Key("supportassets", id, fileExt)), bytes); }
+        public void uploadSupportAsset(string id, string fileExt, byte[] bytes) { uploadBytes(Key("supportassets", id, fileExt), bytes); }
 
         public void uploadUpdateTMAsset(string id, string fileExt, string sourceFilePath) { uploadObject(Key("updatetmassets", id, fileExt), sourceFilePath); }
 
-        public void uploadUpdateTMAsset(string id, string fileExt, byte[] bytes) { File.WriteAllBytes(getObjectPath(Key("updatetmassets", id, fileExt)), bytes); }
+        public void uploadUpdateTMAsset(string id, string fileExt, byte[] bytes) { uploadBytes(Key("updatetmassets", id, fileExt), bytes); }
 
         public void uploadAssetTaskVersion(string id, string fileExt, string sourceFilePath) { uploadObject(Key("assettasks", id, fileExt), sourceFilePath); }
 
-        public void uploadAssetTaskVersion(string id, string fileExt, byte[] bytes) { File.WriteAllBytes(getObjectPath(Key("assettasks", id, fileExt)), bytes); }
+        public void uploadAssetTaskVersion(string id, string fileExt, byte[] bytes) { uploadBytes(Key("assettasks", id, fileExt), bytes); }
 
         public void uploadUpdatedAssetTaskVersion(string id, string fileExt, string sourceFilePath) { uploadObject(Key("updatedassettasks", id, fileExt), sourceFilePath); }
 
-        public void uploadUpdatedAssetTaskVersion(string id, string fileExt, byte[] bytes) { File.WriteAllBytes(getObjectPath(Key("updatedassettasks", id, fileExt)), bytes); }
+        public void uploadUpdatedAssetTaskVersion(string id, string fileExt, byte[] bytes) { uploadBytes(Key("updatedassettasks", id, fileExt), bytes); }
 
         private static string Key(string kind, string id, string fileExt)
         {
