@@ -3,7 +3,7 @@ using Garveno.Translate.Xml;
 
 namespace Garveno.Translate.Xml
 {
-    public class Block
+    public partial class Block
     {
         public int Id { get; set; }
         public string Name { get; set; }
@@ -39,7 +39,7 @@ namespace Garveno.Translate.Xml
 
     [XmlType(AnonymousType = true)]
     [XmlRoot(Namespace = "", IsNullable = false)]
-    public class CommerceNode
+    public partial class CommerceNode
     {
         [XmlAttribute]
         public int Id { get; set; }
@@ -52,7 +52,7 @@ namespace Garveno.Translate.Xml
 
     [XmlType(AnonymousType = true)]
     [XmlRoot(Namespace = "", IsNullable = false)]
-    public class Page
+    public partial class Page
     {
         [XmlAttribute]
         public int Id { get; set; }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml;
+using EPiServer;
 using EPiServer.Core;
 using EPiServer.DataAccess;
 using EPiServer.Framework.DataAnnotations;
@@ -19,7 +20,7 @@ using EPiServer.Editor;
 using EPiServer.Web;
 using EPiServer.Cms.Shell;
 using ClayTablet;
-using ClayTablet.Model;
+using FenbeRio.EPiServer.Workspace.Models;
 
 namespace Garveno.Translate
 {

@@ -17,7 +17,7 @@ using EPiServer.Core;
 namespace Garveno.Translate
 {
     [RestStore("publishprojectstore")]
-    public class PublishProjectStore : RestControllerBase
+    public partial class PublishProjectStore : RestControllerBase
     {
         /// <summary>
         /// Method accept get request for project store

@@ -18,7 +18,7 @@ using Garveno.Translate.Helpers;
 namespace Garveno.Translate
 {
     [RestStore("translationsearchitemsstore")]
-    public class SearchItemsStore : RestControllerBase
+    public partial class SearchItemsStore : RestControllerBase
     {
         /// <summary>
         /// Method accept get request for search item store

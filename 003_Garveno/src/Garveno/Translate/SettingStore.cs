@@ -16,7 +16,7 @@ using FenbeRio.EPiServer;
 namespace Garveno.Translate
 {
     [RestStore("settingstore")]
-    public class SettingStore : RestControllerBase
+    public partial class SettingStore : RestControllerBase
     {
         public RestResult Get()
         {

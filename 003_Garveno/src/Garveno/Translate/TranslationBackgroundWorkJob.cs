@@ -4,7 +4,7 @@ using System.Linq;
 using Castle.Core.Internal;
 using ClayTablet;
 using ClayTablet.ClayTablet;
-using ClayTablet.Model;
+using FenbeRio.EPiServer.Workspace.Models;
 using EPiServer;
 using EPiServer.Core;
 using EPiServer.DataAbstraction;

@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 namespace Garveno.Translate
 {
   [RestStore("translationprojectstore")]
-  public class TranslationProjectStore : RestControllerBase
+  public partial class TranslationProjectStore : RestControllerBase
   {
     public RestResult Get(string id)
     {

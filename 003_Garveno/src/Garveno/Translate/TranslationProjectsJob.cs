@@ -41,7 +41,7 @@ namespace Garveno.Translate
     /// because the registration sets IsStaticMethod.
     /// </summary>
     [ScheduledPlugIn(DisplayName = "Translation projects updater", Description = "Updates translation projects")]
-    public class TranslationProjectsJob
+    public partial class TranslationProjectsJob
     {
         /// <summary>
         /// Used to timestamp the re-delivery entries written to asset and project logs.

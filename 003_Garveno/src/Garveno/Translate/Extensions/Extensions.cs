@@ -22,13 +22,13 @@ namespace Garveno.Translate.Extensions
         /// Builds a selectable tree node for a page, listing which languages have versions and
         /// which are missing, plus the IDs of the blocks the page refers to.
         /// </summary>
-        public static Garveno.Translate.Xml.TreeNode TreeNode(this ContentData data, IContentRepository contentRepository
+        public static Garveno.Translate.TreeNode TreeNode(this ContentData data, IContentRepository contentRepository
             , IEnumerable<IContent> alreadyAddedContent
             , LanguageSelector languageSelector
             , string[] availableLanguages
             , bool isCommerce = false)
         {
-            var child = new Garveno.Translate.Xml.TreeNode();
+            var child = new Garveno.Translate.TreeNode();
             child.Name = ((IContent)data).Name;
             // The predicate is true for any non-null child, so HasChildren is true whenever at
             // least one child loads.
@@ -66,11 +66,11 @@ namespace Garveno.Translate.Extensions
         /// Builds a tree node for a block or folder; only blocks can be selected, while folders
         /// only group items for browsing.
         /// </summary>
-        public static Garveno.Translate.Xml.TreeNode BlockTreeNode(this IContent data, IContentRepository cr
+        public static Garveno.Translate.TreeNode BlockTreeNode(this IContent data, IContentRepository cr
             , IEnumerable<IContent> alreadyAddedContent
             , LanguageSelector languageSelector, string[] availableLanguages)
         {
-            var child = new Garveno.Translate.Xml.TreeNode();
+            var child = new Garveno.Translate.TreeNode();
             child.Name = data.Name;
             try
             {

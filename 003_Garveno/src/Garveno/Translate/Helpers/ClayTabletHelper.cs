@@ -4,13 +4,13 @@
  * reference. SendHeartBeat is static and needs no instance or open connection.
  */
 using ClayTablet;
-using ClayTablet.Model;
+using FenbeRio.EPiServer.Workspace.Models;
 using com.garnonex.Event_API;
 using System;
 
 namespace Garveno.Translate.Helpers
 {
-    public class ClayTabletHelper : IDisposable
+    public partial class ClayTabletHelper : IDisposable
     {
         ClayTabletService _clayTabletService;
 

@@ -12,7 +12,7 @@ using Garveno.Translate.Extensions;
 
 namespace Garveno.Translate.Helpers
 {
-    internal static class ConnectorHelper
+    internal static partial class ConnectorHelper
     {
         /// <summary>
         /// Maps a CLR or property type name to the type tag sent for translation; null means the

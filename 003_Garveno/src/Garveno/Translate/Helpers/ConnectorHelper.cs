@@ -42,8 +42,9 @@ namespace Garveno.Translate.Helpers
     using System.Xml;
     using System.Xml.Serialization;
     using Xml;
+    using TranslationProject = Garveno.Translate.TranslationProject;
 
-    internal static class ConnectorHelper
+    internal static partial class ConnectorHelper
     {
         /// <summary>
         /// Resolved through the service locator once, when the class is first initialized, so the
