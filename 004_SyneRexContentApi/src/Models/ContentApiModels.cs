@@ -36,6 +36,7 @@ namespace SyneRex.ContentApi.Models
         public string JobId { get; set; }
         public string StatusCode { get; set; }
         public string ProviderReference { get; set; }
+        public string GlobalTrackingId { get; set; }
     }
 
     public class Provider
@@ -130,6 +131,9 @@ namespace SyneRex.ContentApi.Models
         public string JobId { get; set; }
         public List<string> RequestIds { get; set; }
         public string StatusCode { get; set; }
+        public DateTime UpdateTime { get; set; }
+        public bool? HasError { get; set; }
+        public string ErrorMessage { get; set; }
     }
 
     public class TranslationStatusUpdate

@@ -6,9 +6,6 @@ namespace com.garnonex.model.enm
     /// <summary>Kind of content an asset holds.</summary>
     public enum ContentType { Technical, Marketing, Legal }
 
-    /// <summary>Health reported by a heartbeat; Unknown (0) is written as an empty value.</summary>
-    public enum HealthState { Unknown, GREEN }
-
     /// <summary>Queue service an account's queue endpoint lives on.</summary>
     public enum QueueType { SQS }
 
@@ -49,4 +46,10 @@ namespace com.garnonex.model.enm
             }
         }
     }
+}
+
+namespace com.garnonex.model.Event
+{
+    /// <summary>Health reported by a heartbeat; Unknown (0) is written as an empty value.</summary>
+    public enum HealthState { Unknown, GREEN }
 }

@@ -8,7 +8,8 @@ using EPiServer.Web;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EpiserverWorkspaceAPI.News;
+using FenbeRio.Workspace.Helpers;
+using Garveno.Translate.Helpers;
 using FenbeRio.EPiServer75.Workspace.Helpers;
 
 namespace Garveno.Translate

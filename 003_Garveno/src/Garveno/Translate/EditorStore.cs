@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using EPiServer.ServiceLocation;
 using EPiServer.Web;
-using EpiserverWorkspaceAPI.News;
+using FenbeRio.Workspace.Helpers;
 using Garveno.Translate.Helpers;
 using EPiServer.Cms.Shell;
 using FenbeRio.EPiServer75.Workspace.Helpers;

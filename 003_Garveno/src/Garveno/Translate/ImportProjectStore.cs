@@ -10,7 +10,7 @@ using EPiServer.Web;
 using System;
 using System.Linq;
 using EPiServer.ServiceLocation;
-using EpiserverWorkspaceAPI.News;
+using FenbeRio.Workspace.Helpers;
 using Garveno.Translate.Helpers;
 using FenbeRio.EPiServer75.Workspace.Helpers;
 

@@ -11,6 +11,7 @@ using EPiServer.PlugIn;
 using EPiServer.Security;
 using EPiServer.ServiceLocation;
 using EPiServer.Web.Routing;
+using Garveno.Translate.Extensions;
 using Garveno.Translate.Helpers;
 using FenbeRio.EPiServer75.Workspace.Helpers;
 using System.Xml.Serialization;
@@ -328,7 +329,7 @@ namespace Garveno.Translate
             // The asset entry is created under the project in the master language, whatever the
             // source or target language.
             TranslationProjectAsset assetMap = _contentRepository.GetDefault<TranslationProjectAsset>(translationProject.ContentLink, _buildHelper.GetMasterLanguage());
-            assetMap.Item = contentReference;
+            assetMap.ItemRef = contentReference;
             assetMap.TargetLanguage = LanguageMapping.Get(targetLanguage, _languageMappingXml);
             assetMap.EPiServerTargetLanguage = targetLanguage;
             assetMap.AssetID = assetId;

@@ -165,13 +165,12 @@ namespace Garveno.Translate
                     LogHelper.GetLogger().LogError("projectassetliststore", ex);
                 }
             }
-            // JsonResult refuses GET unless AllowGet is set; MaxJsonLength is raised so long asset
-            // lists are not cut off by the serializer's length limit.
+            // JsonResult refuses GET unless AllowGet is set; the JsonResult of the MVC version
+            // served here has no MaxJsonLength, so its serializer's default limit applies.
             return new JsonResult
             {
                 Data = model,
-                JsonRequestBehavior = JsonRequestBehavior.AllowGet,
-                MaxJsonLength = int.MaxValue
+                JsonRequestBehavior = JsonRequestBehavior.AllowGet
             };
         }
 

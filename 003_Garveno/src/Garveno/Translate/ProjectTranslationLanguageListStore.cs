@@ -205,8 +205,7 @@ namespace Garveno.Translate
             return new JsonResult
             {
                 Data = model,
-                JsonRequestBehavior = JsonRequestBehavior.AllowGet,
-                MaxJsonLength = int.MaxValue
+                JsonRequestBehavior = JsonRequestBehavior.AllowGet
             };
         }
 

@@ -9,5 +9,6 @@ namespace Garveno.Translate
         public bool Error { get; set; }
         public string ErrorMessage { get; set; }
         public object Result { get; set; }
+        public string ItemLink { get; set; }
     }
 }

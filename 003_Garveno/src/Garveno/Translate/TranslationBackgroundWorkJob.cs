@@ -164,7 +164,7 @@ namespace Garveno.Translate
                             try
                             {
                                 ContentData sourceContent;
-                                if (contentRepository.TryGet(asset.Item, sourceLanguage, out sourceContent))
+                                if (contentRepository.TryGet(asset.ItemRef, sourceLanguage, out sourceContent))
                                 {
                                     ImportContent(contentRepository, asset, sourceContent, sourceLanguage, targetLanguage, translationProject);
                                     numberOfCompletedAssetImports++;
@@ -176,7 +176,7 @@ namespace Garveno.Translate
                             }
                             catch (Exception e)
                             {
-                                log.LogError("Error importing asset (" + asset.Item.ID + "):", e);
+                                log.LogError("Error importing asset (" + asset.ItemRef.ID + "):", e);
                             }
                         }
                     }
@@ -210,7 +210,7 @@ namespace Garveno.Translate
         {
             // An existing target-language branch is reused. Otherwise a new language branch of the
             // same item is created.
-            var destinationContentData = contentRepository.Get<ContentData>(asset.Item, targetLanguage) ?? contentRepository.CreateLanguageBranch<ContentData>(asset.Item, targetLanguage);
+            var destinationContentData = contentRepository.Get<ContentData>(asset.ItemRef, targetLanguage) ?? contentRepository.CreateLanguageBranch<ContentData>(asset.ItemRef, targetLanguage);
             var writeable = destinationContentData.CreateWritableClone() as ContentData;
 
             if (writeable == null)
@@ -235,7 +235,7 @@ namespace Garveno.Translate
                 }
                 catch (Exception e)
                 {
-                    LogHelper.GetLogger().LogError("Failed to import translated content for content id: " + asset.Item.ID, e);
+                    LogHelper.GetLogger().LogError("Failed to import translated content for content id: " + asset.ItemRef.ID, e);
                     asset.Log += "\nFailed to import." + e.ToString();
                 }
             }
@@ -428,7 +428,7 @@ namespace Garveno.Translate
             PageData pageData;
             // The common draft of the target language is published, which is the version the
             // import saved into.
-            var contentVersion = ServiceLocator.Current.GetInstance<IContentVersionRepository>().LoadCommonDraft(asset.Item, targetLanguage.LanguageBranch);
+            var contentVersion = ServiceLocator.Current.GetInstance<IContentVersionRepository>().LoadCommonDraft(asset.ItemRef, targetLanguage.LanguageBranch);
             if (contentRepository.TryGet(contentVersion.ContentLink, targetLanguage, out pageData))
             {
                 translatedItem = pageData.CreateWritableClone();
@@ -450,7 +450,7 @@ namespace Garveno.Translate
 
             if (translatedItem == null)
             {
-                throw new Exception("Can't find item: " + asset.Item.ID + " to publish");
+                throw new Exception("Can't find item: " + asset.ItemRef.ID + " to publish");
             }
 
             contentRepository.Save(translatedItem, EPiServer.DataAccess.SaveAction.Publish | EPiServer.DataAccess.SaveAction.ForceCurrentVersion, AccessLevel.NoAccess);

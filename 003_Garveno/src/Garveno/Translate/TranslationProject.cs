@@ -26,9 +26,7 @@ using FenbeRio.EPiServer.Workspace.Models.Enum;
 using Castle.Core.Internal;
 using System.ComponentModel;
 using EPiServer.DataAbstraction;
-using Garveno.Translate.Models;
 using EPiServer.Shell;
-using Garveno.Translate.Services;
 using SyneRex.ContentApi.Models;
 using Garveno.Translate.Helpers;
 

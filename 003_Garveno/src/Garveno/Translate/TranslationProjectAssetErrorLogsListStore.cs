@@ -14,6 +14,7 @@ using EPiServer.ServiceLocation;
 using EPiServer.Shell.Services.Rest;
 using Garveno.Translate.Helpers;
 using FenbeRio.EPiServer;
+using Constants = FenbeRio.EPiServer.Constants;
 using FenbeRio.EPiServer.Workspace.RestStores.Models;
 using Newtonsoft.Json;
 using System.Collections.Generic;
@@ -82,12 +83,11 @@ namespace Garveno.Translate
             }
 
             // AllowGet is required because an MVC JsonResult rejects GET requests by default.
-            // MaxJsonLength at int.MaxValue lifts the serializer's size limit for large pages.
+            // The JsonResult of the MVC version served here has no MaxJsonLength to raise.
             return new JsonResult
             {
                 Data = result,
-                JsonRequestBehavior = JsonRequestBehavior.AllowGet,
-                MaxJsonLength = int.MaxValue
+                JsonRequestBehavior = JsonRequestBehavior.AllowGet
             };
         }
 

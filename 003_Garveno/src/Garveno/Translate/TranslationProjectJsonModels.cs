@@ -24,6 +24,7 @@ namespace Garveno.Translate
         public int ID { get; set; }
         public string Status { get; set; }
         public string Name { get; set; }
+        public bool IsDeleted { get; set; }
     }
 
     public class LanguageJson

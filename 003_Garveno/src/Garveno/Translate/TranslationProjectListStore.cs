@@ -13,6 +13,7 @@ using EPiServer.ServiceLocation;
 using EPiServer.Shell.Services.Rest;
 using Garveno.Translate.Helpers;
 using FenbeRio.EPiServer;
+using Constants = FenbeRio.EPiServer.Constants;
 using FenbeRio.EPiServer.Workspace.RestStores.Models;
 using System;
 using System.Collections.Generic;
@@ -171,8 +172,7 @@ namespace Garveno.Translate
             return new JsonResult
             {
                 Data = result,
-                JsonRequestBehavior = JsonRequestBehavior.AllowGet,
-                MaxJsonLength = int.MaxValue
+                JsonRequestBehavior = JsonRequestBehavior.AllowGet
             };
         }
 

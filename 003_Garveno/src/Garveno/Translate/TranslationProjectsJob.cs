@@ -9,6 +9,7 @@
  * projects still in translation. Install and Uninstall register or remove the static Execute
  * method with the scheduled job repository.
  */
+using EPiServer;
 using EPiServer.Core;
 using EPiServer.DataAbstraction;
 using EPiServer.DataAccess;

@@ -134,6 +134,10 @@ namespace Garveno.Translate
         [ScaffoldColumn(false)]
         public virtual string BrivarixNetworkSharePath { get; set; }
 
+        /// <summary>Content shown in the Workspace channel in place of the content it refers to.</summary>
+        [ScaffoldColumn(false)]
+        public virtual List<ContentReference> References { get; set; }
+
         [UIHint("textarea")]
         [Display(
          Name = "Language Mapping XML",

@@ -12,7 +12,6 @@ using EPiServer.Packaging;
 using EPiServer.PlugIn;
 using EPiServer.ServiceLocation;
 using EPiServer.Web;
-using Garveno.Translate.Common;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

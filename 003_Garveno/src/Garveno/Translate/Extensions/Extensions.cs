@@ -8,7 +8,7 @@ using Garveno.Translate.Xml;
 using EPiServer.ServiceLocation;
 using EPiServer.Framework;
 using EPiServer.SpecializedProperties;
-using FenbeRio.EPiServer75.Workspace.Helpers;
+using FenbeRio.Workspace.Helpers;
 
 namespace Garveno.Translate.Extensions
 {

@@ -286,7 +286,7 @@ namespace Garveno.Translate.Helpers
                                                     // used, so the reference added may point to an
                                                     // unpublished draft.
                                                     var blockContentReference = contentRepository.Get<IContent>(new Guid(cGuid));
-                                                    var block = blockContentReference.GetContentDataLastVersion(langID.LanguageBranch);
+                                                    var block = blockContentReference.GetContentDataLastVersion<IContent>(langID.LanguageBranch);
                                                     if (block != null)
                                                     {
                                                         // Duplicates are checked here, so a block embedded

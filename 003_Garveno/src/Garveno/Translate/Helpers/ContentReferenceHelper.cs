@@ -27,7 +27,7 @@ namespace Garveno.Translate.Helpers
             return new ContentReference(id);
         }
 
-        public static string GetAbsoluteContentLink(IContentRepository contentRepository, Workspace workspace, Guid contentGuid, string targetLanguage)
+        public static string GetAbsoluteContentLink(this IContentRepository contentRepository, Workspace workspace, Guid contentGuid, string targetLanguage)
         {
             var content = contentRepository.Get<IContent>(contentGuid);
 

@@ -21,19 +21,18 @@ using EPiServer.Security;
 using EPiServer.ServiceLocation;
 using EPiServer.Web;
 using FenbeRio.Common;
-using FenbeRio.Common.Helpers;
 using FenbeRio.Common.Models;
 using FenbeRio.Common.Services;
 using SyneRex.ContentApi.Models;
 using SyneRex.ContentApi.Services;
 using FenbeRio.EPiServer.Constants;
-using FenbeRio.EPiServer.Helpers;
 using FenbeRio.EPiServer.Workspace.Models;
 using FenbeRio.EPiServer.Workspace.RestStores.Models;
 using FenbeRio.Workspace.Helpers;
 using Garveno.Translate.Extensions;
 using Garveno.Translate.Helpers;
 using Garveno.Translate.Xml;
+using Polly;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -1505,7 +1504,7 @@ namespace Garveno.Translate.Helpers
                 FileId = null
             };
             logger.LogDebug(string.Format("Asset info: {0}", sourceFileInfo));
-            var sourceFileUploadResult = await _instanceContentApiService.PostSourceFile(_apiSetting.AuthProvider, sourceFileInfo, asset.FileBytes, setting.StorageOption, setting.LioxNetworkSharePath).ConfigureAwait(false);
+            var sourceFileUploadResult = await _instanceContentApiService.PostSourceFile(_apiSetting.AuthProvider, sourceFileInfo, asset.FileBytes, setting.StorageOption, setting.BrivarixNetworkSharePath).ConfigureAwait(false);
             if (sourceFileUploadResult == null || string.IsNullOrEmpty(sourceFileUploadResult.FileId))
             {
                 logger.LogError("SendJobToContentApi:: Error: Could not upload translation file for JobId/asset: " + jobId + "/" + asset.AssetID + ", file name: " + sourceFileInfo.Filename);
@@ -1543,7 +1542,7 @@ namespace Garveno.Translate.Helpers
                 FileId = null
             };
             logger.LogDebug(string.Format("Support source asset info: {0}", sourceFileInfo));
-            var sourceFileUploadResult = await _instanceContentApiService.PostSourceFile(_apiSetting.AuthProvider, sourceFileInfo, fileBytes, setting.StorageOption, setting.LioxNetworkSharePath).ConfigureAwait(false);
+            var sourceFileUploadResult = await _instanceContentApiService.PostSourceFile(_apiSetting.AuthProvider, sourceFileInfo, fileBytes, setting.StorageOption, setting.BrivarixNetworkSharePath).ConfigureAwait(false);
             if (sourceFileUploadResult == null || string.IsNullOrEmpty(sourceFileUploadResult.FileId))
             {
                 logger.LogError("UploadSupportAssetFile:: Error: Could not upload support asset file for JobId: " + jobId + ", file name: " + sourceFileInfo.Filename);

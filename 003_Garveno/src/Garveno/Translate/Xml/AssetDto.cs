@@ -10,6 +10,7 @@ namespace Garveno.Translate.Xml
     {
         int Id { get; set; }
         string Name { get; set; }
+        PageProperties Properties { get; set; }
         Block[] IncludedBlocks { get; set; }
         string[] IncludedBlockIds { get; set; }
     }
@@ -70,5 +71,12 @@ namespace Garveno.Translate.Xml
 
         [XmlElement("Language")]
         public string[] Language { get; set; }
+    }
+
+    /// <summary>A plain text value of a property, as the serializer reads it from a translated file.</summary>
+    public class GenericString
+    {
+        [XmlText]
+        public string Value { get; set; }
     }
 }
