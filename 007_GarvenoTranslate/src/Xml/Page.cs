@@ -37,7 +37,6 @@ namespace Garveno.Translate.Xml
         public bool Translate { get; set; }
     }
 
-    [XmlType(AnonymousType = true)]
     [XmlRoot(Namespace = "", IsNullable = false)]
     public partial class CommerceNode
     {
@@ -50,7 +49,6 @@ namespace Garveno.Translate.Xml
         public PageProperties Properties { get; set; }
     }
 
-    [XmlType(AnonymousType = true)]
     [XmlRoot(Namespace = "", IsNullable = false)]
     public partial class Page
     {
