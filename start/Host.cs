@@ -33,6 +33,8 @@ namespace Start
             Repository = new InMemoryContentRepository(events);
             var catalog = Repository.Save(new ContentFolder { Name = "Catalog", ParentLink = ContentReference.RootPage }, SaveAction.Publish).ToReferenceWithoutVersion();
             var languages = new LanguageBranchRepository();
+            foreach (var language in new[] { "en", "sv", "de" })
+                languages.Save(new LanguageBranch(System.Globalization.CultureInfo.GetCultureInfo(language)));
             var jobs = new ScheduledJobRepository();
             Container = new ServiceContainer()
                 .Register<IContentRepository>(Repository).Register<IContentLoader>(Repository)

@@ -11,6 +11,7 @@ using EPiServer.Core;
 using EPiServer.DataAccess;
 using EPiServer.PlugIn;
 using EPiServer.Security;
+using EPiServer.Shell.ObjectEditing;
 using EPiServer.Shell.Services.Rest;
 using Garveno.Translate;
 using Newtonsoft.Json;
@@ -27,6 +28,7 @@ namespace Start
     ///   store NAME get|post|put|delete [ARGUMENT ...]    call a [RestStore] and print its answer
     ///   job NAME                                         run a [ScheduledPlugIn] job's Execute
     ///   platform                                         let the queue provider answer
+    ///   select TYPE PROPERTY                             list the choices of a property's selection factory
     /// State lives for the run; queue and storage folders lie under ./.data.
     /// </summary>
     public static class Program
@@ -85,6 +87,12 @@ namespace Start
                     var job = typeof(Workspace).Assembly.GetTypes().Single(t => t.Name == words[1] && t.IsDefined(typeof(ScheduledPlugInAttribute)));
                     var execute = job.GetMethod("Execute", Type.EmptyTypes);
                     return Convert.ToString(execute.Invoke(execute.IsStatic ? null : host.Container.GetInstance(job), null));
+                case "select":
+                    var owner = typeof(Workspace).Assembly.GetTypes().Single(t => t.Name == words[1] && typeof(IContent).IsAssignableFrom(t));
+                    var property = owner.GetProperty(words[2]);
+                    var factory = property.GetCustomAttributes().Select(a => (a as SelectOneAttribute)?.SelectionFactoryType ?? (a as SelectManyAttribute)?.SelectionFactoryType).First(t => t != null);
+                    var metadata = new ExtendedMetadata { PropertyName = property.Name, Attributes = property.GetCustomAttributes() };
+                    return JsonConvert.SerializeObject(((ISelectionFactory)host.Container.GetInstance(factory)).GetSelections(metadata), Json);
                 case "platform":
                     host.AnswerFromPlatform();
                     return "answered";
