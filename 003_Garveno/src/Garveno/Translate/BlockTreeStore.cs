@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FenbeRio.Workspace.Helpers;
 using Garveno.Translate.Helpers;
-using FenbeRio.EPiServer75.Workspace.Helpers;
 
 namespace Garveno.Translate
 {

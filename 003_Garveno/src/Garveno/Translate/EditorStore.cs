@@ -13,7 +13,6 @@ using EPiServer.Web;
 using FenbeRio.Workspace.Helpers;
 using Garveno.Translate.Helpers;
 using EPiServer.Cms.Shell;
-using FenbeRio.EPiServer75.Workspace.Helpers;
 
 namespace Garveno.Translate
 {

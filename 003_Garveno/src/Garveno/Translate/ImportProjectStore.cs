@@ -12,7 +12,6 @@ using System.Linq;
 using EPiServer.ServiceLocation;
 using FenbeRio.Workspace.Helpers;
 using Garveno.Translate.Helpers;
-using FenbeRio.EPiServer75.Workspace.Helpers;
 
 namespace Garveno.Translate
 {

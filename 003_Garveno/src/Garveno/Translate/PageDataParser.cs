@@ -13,7 +13,7 @@ using EPiServer.ServiceLocation;
 using EPiServer.Web.Routing;
 using Garveno.Translate.Extensions;
 using Garveno.Translate.Helpers;
-using FenbeRio.EPiServer75.Workspace.Helpers;
+using FenbeRio.Workspace.Helpers;
 using System.Xml.Serialization;
 using Garveno.Translate.Xml;
 using EPiServer.DataAbstraction;

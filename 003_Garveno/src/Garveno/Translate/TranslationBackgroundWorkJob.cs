@@ -14,7 +14,7 @@ using EPiServer.PlugIn;
 using EPiServer.Security;
 using EPiServer.ServiceLocation;
 using EPiServer.Web.Routing;
-using FenbeRio.EPiServer75.Workspace.Helpers;
+using FenbeRio.Workspace.Helpers;
 using Garveno.Translate.Extensions;
 using Garveno.Translate.Helpers;
 using Garveno.Translate.Xml;
