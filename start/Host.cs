@@ -96,7 +96,8 @@ namespace Start
             ContentApi.Dispose();
         }
 
-        private static string Account(string dataFolder, string name)
+        /// <summary>An event-queue account whose queue and bucket are folders under dataFolder.</summary>
+        public static string Account(string dataFolder, string name)
         {
             var account = new Account();
             account.setId(name);

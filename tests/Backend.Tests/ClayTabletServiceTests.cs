@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using System.Text;
 using ClayTablet;
-using com.garnonex.model.Event;
 using FenbeRio.EPiServer.Workspace.Models;
 using Garveno.Translate;
+using Start;
 using TranslationPlatform;
 using Xunit;
 
@@ -12,20 +12,11 @@ namespace Backend.Tests
 {
     public class ClayTabletServiceTests
     {
-        private static string AccountXml(string folder, string name)
-        {
-            var account = new Account();
-            account.setPublicKey("pub"); account.setPrivateKey("priv");
-            account.setQueueEndpoint(Path.Combine(folder, name + "-queue"));
-            account.setStorageBucket(Path.Combine(folder, name + "-bucket"));
-            return Account.toXml(account);
-        }
-
         [Fact]
         public void SentProjectComesBackFromTheProviderAsAcceptedAndDownloadedTasks()
         {
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "claytablet-" + Guid.NewGuid().ToString("N"))).FullName;
-            string producer = AccountXml(folder, "producer"), provider = AccountXml(folder, "provider");
+            string producer = Host.Account(folder, "producer"), provider = Host.Account(folder, "provider");
             var service = new ClayTabletService(new Log4NetLogger("test"));
             service.Connect(producer, provider, true);
             var model = new SendProjectModel { ProjectName = "Docs", SourceLanguage = "en-US", TargetLanguages = new[] { "fr-FR" }, JobDueDate = DateTime.Today };

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using SyneRex.ContentApi.Models;
@@ -17,11 +15,7 @@ namespace Backend.Tests
 
         public ContentApiTests()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            _server = new ContentApiServer(port);
+            _server = new ContentApiServer(FreePort.Next());
         }
 
         public void Dispose() => _server.Dispose();

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Start;
 using Xunit;
 
@@ -14,11 +12,7 @@ namespace Backend.Tests
 
         public StoreTests()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            _host = new Host(Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N")), port);
+            _host = new Host(Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N")), FreePort.Next());
             Assert.Equal("6_6", Program.Run(_host, "new PageData 1 Start Heading=Welcome MainBody=Hello_world"));
             Assert.Equal("7_7", Program.Run(_host, "new BlockData 3 Teaser Text=Read_more"));
             Assert.Equal("8_8", Program.Run(_host, "new TranslationProject 5 Docs SourceLanguage=en TargetLanguages=sv ProviderId=provider-1 EndDate=2030-02-01 Content=6,7"));

@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Linq;
-using System.Runtime.Serialization;
 
 namespace Garveno.Translate
 {
@@ -21,11 +19,11 @@ namespace Garveno.Translate
         /// </summary>
         public static T ToEnum<T>(this string code) where T : struct, Enum
         {
-            foreach (var field in typeof(T).GetFields().Where(f => f.IsLiteral))
+            foreach (T value in Enum.GetValues(typeof(T)))
             {
-                var member = (EnumMemberAttribute)Attribute.GetCustomAttribute(field, typeof(EnumMemberAttribute));
-                if (string.Equals(member?.Value, code, StringComparison.OrdinalIgnoreCase) || string.Equals(field.Name, code, StringComparison.OrdinalIgnoreCase))
-                    return (T)field.GetValue(null);
+                if (string.Equals(SyneRex.ContentApi.Helper.EnumExtension.ToEnumMemberAttrValue(value), code, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(value.ToString(), code, StringComparison.OrdinalIgnoreCase))
+                    return value;
             }
             return default(T);
         }
