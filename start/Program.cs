@@ -29,7 +29,7 @@ namespace Start
     ///   job NAME                                         run a [ScheduledPlugIn] job's Execute
     ///   platform                                         let the queue provider answer
     ///   select TYPE PROPERTY                             list the choices of a property's selection factory
-    /// State lives for the run; queue and storage folders lie under ./.data.
+    /// State lives for the run; bucket folders lie under ./.data, queue folders under ./queues.
     /// </summary>
     public static class Program
     {
@@ -109,7 +109,7 @@ namespace Start
                 var text = pair[1].Replace('_', ' ');
                 var property = content.GetType().GetProperty(pair[0]);
                 if (property == null)
-                    ((ContentData)content).Property.Add(pair[0], new PropertyLongString { Name = pair[0], Value = text });
+                    ((ContentData)content).Property.Add(pair[0], new PropertyLongString { Name = pair[0], Value = text, IsLanguageSpecific = true });
                 else if (property.PropertyType == typeof(ContentArea))
                 {
                     var area = new ContentArea();

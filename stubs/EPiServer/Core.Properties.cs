@@ -60,6 +60,11 @@ namespace EPiServer.Core
             Value = value;
         }
 
+        internal PropertyData CreateWritableClone()
+        {
+            return (PropertyData)MemberwiseClone();
+        }
+
         public virtual PropertyData ParseToObject(string value)
         {
             var parsed = (PropertyData)Activator.CreateInstance(GetType());
@@ -112,6 +117,10 @@ namespace EPiServer.Core
 
     public class PropertyLongString : PropertyData
     {
+        public override Type PropertyValueType
+        {
+            get { return ClrProperty?.PropertyType ?? typeof(string); }
+        }
     }
 
     public class PropertyString : PropertyData

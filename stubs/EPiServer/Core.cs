@@ -237,6 +237,9 @@ namespace EPiServer.Core
             var clone = (ContentData)MemberwiseClone();
             clone._property = null;
             clone.IsReadOnly = false;
+            // Properties added at run time (no CLR property behind them) hold their own values.
+            foreach (var property in _property?.Where(p => p.ClrProperty == null).ToList() ?? new List<PropertyData>())
+                clone.Property.Add(property.CreateWritableClone());
             foreach (var info in PropertyDataCollection.ContentProperties(GetType()))
             {
                 var value = info.GetValue(this);

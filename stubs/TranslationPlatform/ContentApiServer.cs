@@ -1,7 +1,8 @@
 // Replacement for the translation platform's REST content API (not the platform's code): an
 // HttpListener on 127.0.0.1 that serves the routes SyneRex.ContentApi's repository calls and keeps
 // jobs, requests, files and status updates in memory. The translator's part is a plain stand-in:
-// a submitted job's requests are delivered at once with their source file as the translation.
+// a submitted job's requests are delivered at once, each text value of the source file marked with
+// the target language ("[sv] Welcome") as the translation.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Xml.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -49,7 +51,7 @@ namespace TranslationPlatform
             Route("GET", "v1/jobs/([^/]+)/requests", (m, c) => Embedded("requests", RequestsOf(Job(m))));
             Route("PUT", "v1/jobs/([^/]+)/requests/(approve|reject)", (m, c) => Review(Job(m), Body(c), m.Groups[2].Value == "approve"));
             Route("GET", "v1/jobs/([^/]+)/requests/([^/]+)", (m, c) => Request(m));
-            Route("GET", "v1/jobs/([^/]+)/requests/([^/]+)/retrievefile", (m, c) => _files[Request(m)["FmsFileId"].ToString()]);
+            Route("GET", "v1/jobs/([^/]+)/requests/([^/]+)/retrievefile", (m, c) => _files[(string)Request(m)["TargetFmsFileId"] ?? throw new KeyNotFoundException()]);
             Route("GET", "v1/jobs/([^/]+)/requests/([^/]+)/retrieve", (m, c) => new JArray());
             Route("POST", "v1/jobs/([^/]+)/sourcefiles", (m, c) => NewSourceFile(Job(m), c.Request.QueryString["fileName"]));
             Route("GET", "v1/jobs/([^/]+)/sourcefiles/([^/]+)/retrieve", (m, c) => _files[m.Groups[2].Value]);
@@ -230,8 +232,9 @@ namespace TranslationPlatform
         }
 
         /// <summary>
-        /// The translator's stand-in: every request is delivered at once with its source file as the
-        /// translation, and a status update tells of the job's progress.
+        /// The translator's stand-in: every request is delivered at once, its translation the source
+        /// file with each text value marked with the target language, and a status update tells of
+        /// the job's progress.
         /// </summary>
         private JObject Submit(JObject job)
         {
@@ -239,7 +242,11 @@ namespace TranslationPlatform
             if (requests.Count == 0)
                 throw new ArgumentException("a job without requests can not be submitted");
             foreach (var request in requests)
+            {
                 request["StatusCode"] = "AWARDED";
+                request["TargetFmsFileId"] = NewId();
+                _files[request["TargetFmsFileId"].ToString()] = Translate(_files[request["FmsFileId"].ToString()], Text(request, "TargetNativeLanguageCode"));
+            }
             job["StatusCode"] = "IN_PROGRESS";
             _updates.Add(new JObject
             {
@@ -251,6 +258,16 @@ namespace TranslationPlatform
                 ["HasError"] = false
             });
             return job;
+        }
+
+        /// <summary>The file with "[language] " before the data of each property to translate.</summary>
+        private static byte[] Translate(byte[] file, string language)
+        {
+            var document = XDocument.Load(new MemoryStream(file));
+            foreach (var text in document.Descendants("Property").Where(p => (string)p.Attribute("Translate") == "true")
+                .Elements("Data").SelectMany(d => d.Nodes()).OfType<XText>())
+                text.Value = "[" + language + "] " + text.Value;
+            return new UTF8Encoding(false).GetBytes(document.Declaration + document.ToString());
         }
 
         private JToken Review(JObject job, JObject body, bool approve)

@@ -1,5 +1,10 @@
 using System;
 using System.IO;
+using EPiServer;
+using EPiServer.Core;
+using EPiServer.DataAccess;
+using EPiServer.Security;
+using Garveno.Translate;
 using Start;
 using Xunit;
 
@@ -41,20 +46,46 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void SentProjectIsTranslatedByThePlatformAndReadyToImport()
+        public void ProjectIsTranslatedImportedIntoTheTargetLanguageAndPublished()
         {
-            Assert.Contains("\"Result\": \"Post\"", Program.Run(_host, "store translationprojectstore post 8"));
+            Assert.Contains("\"Error\": false", Program.Run(_host, "store translationprojectstore post 8"));
             Assert.Contains("1 downloads", Program.Run(_host, "job TranslationProjectsJob"));
-            var languages = Program.Run(_host, "store projecttranslationlanguageliststore get 8");
-            Assert.Contains("\"Status\": \"Ready to Import\"", languages);
-            Assert.Contains("\"CanImport\": true", languages);
+            Assert.Contains("\"Status\": \"Ready to Import\"", Program.Run(_host, "store projecttranslationlanguageliststore get 8"));
+            Program.Run(_host, "store importprojectstore post 8");
+            Program.Run(_host, "job TranslationBackgroundWorkJob");
+            Assert.Contains("\"Status\": \"Imported\"", Program.Run(_host, "store projecttranslationlanguageliststore get 8"));
+            var sv = _host.Repository.Get<PageData>(new ContentReference(6), new LanguageSelector("sv"));
+            var en = _host.Repository.Get<PageData>(new ContentReference(6), new LanguageSelector("en"));
+            Assert.Equal("[sv-SE] Welcome", sv["Heading"]);
+            Assert.Equal("[sv-SE] Read more", _host.Repository.Get<BlockData>(new ContentReference(7), new LanguageSelector("sv"))["Text"]);
+            Assert.Equal("Welcome", en["Heading"]);
+            Assert.Equal(VersionStatus.Published, en.Status);
+            Program.Run(_host, "store publishprojectstore post 8");
+            Program.Run(_host, "job TranslationBackgroundWorkJob");
+            Assert.Equal(VersionStatus.Published, _host.Repository.Get<PageData>(new ContentReference(6), new LanguageSelector("sv")).Status);
+            Assert.Contains("\"Status\": \"Published\"", Program.Run(_host, "store projecttranslationlanguageliststore get 8"));
         }
 
         [Fact]
-        public void ProjectWithoutContentIsRefusedWhenSent()
+        public void RefusedSendStaysEditableAndResubmittedSendGoesOutButCancelledProjectDoesNot()
         {
             Program.Run(_host, "new TranslationProject 5 Empty SourceLanguage=en TargetLanguages=sv ProviderId=provider-1 EndDate=2030-02-01");
+            Program.Run(_host, "new TranslationProject 5 Dropped SourceLanguage=en TargetLanguages=sv ProviderId=provider-1 EndDate=2030-02-01 Content=6");
             Assert.Contains("No content selected for translation.", Program.Run(_host, "store translationprojectstore post 9"));
+            Assert.Contains("\"Status\": 0,", Program.Run(_host, "store translationprojectstore get 9"));
+
+            var mended = (TranslationProject)_host.Repository.Get<TranslationProject>(new ContentReference(9)).CreateWritableClone();
+            mended.Content = new ContentArea();
+            mended.Content.Items.Add(new ContentAreaItem { ContentLink = new ContentReference(6) });
+            _host.Repository.Save(mended, SaveAction.Publish, AccessLevel.NoAccess);
+            Assert.Contains("\"Error\": false", Program.Run(_host, "store translationprojectstore post 9;Sending"));
+            Assert.Contains("\"Error\": false", Program.Run(_host, "store translationprojectstore post 10;cancel"));
+            Program.Run(_host, "job TranslationBackgroundWorkJob");
+
+            Assert.False(string.IsNullOrEmpty(_host.Repository.Get<TranslationProject>(new ContentReference(9)).JobId));
+            Assert.Contains("\"Status\": \"In Translation\"", Program.Run(_host, "store projecttranslationlanguageliststore get 9"));
+            Assert.True(string.IsNullOrEmpty(_host.Repository.Get<TranslationProject>(new ContentReference(10)).JobId));
+            Assert.Matches("\"ProjectName\": \"Dropped\",\\s*\"Status\": \"Cancelled\"", Program.Run(_host, "store translationprojectliststore get 5"));
         }
     }
 }

@@ -9,27 +9,30 @@ using System.ComponentModel;
 namespace Garveno.Translate
 {
     /// <summary>
-    /// Status of a project asset, stored as AssetStatus; 0 marks an asset stored before statuses
-    /// were kept, which the migration job recalculates.
+    /// Status of a project asset, stored as AssetStatus, in the order of ConnectorHelper's action
+    /// table (8 is the cancelled project that UpdateAssetStatus tests; 3, 5 and 7 are complete).
+    /// Draft (0) is the editable status; New is Draft under another name, and Unknown marks an
+    /// asset stored before statuses were kept, which the migration job recalculates.
     /// </summary>
     [Serializable]
     public enum AssetEnum
     {
-        [Description("Unknown")] Unknown = 0,
-        [Description("Draft")] Draft = 1,
-        [Description("New")] New = 2,
-        [Description("Sending")] InSendingForTranslation = 3,
-        [Description("In Translation")] InTranslation = 4,
-        [Description("Ready to Import")] ReadyForImport = 5,
-        [Description("Importing")] Importing = 6,
-        [Description("Imported")] Imported = 7,
-        [Description("Publishing")] Publishing = 8,
-        [Description("Published")] Published = 9,
-        [Description("Cancelled")] Cancelled = 10
+        [Description("Draft")] Draft = 0,
+        [Description("Draft")] New = Draft,
+        [Description("Draft")] Unknown = Draft,
+        [Description("Sending")] InSendingForTranslation = 1,
+        [Description("In Translation")] InTranslation = 2,
+        [Description("Ready to Import")] ReadyForImport = 3,
+        [Description("Importing")] Importing = 4,
+        [Description("Imported")] Imported = 5,
+        [Description("Publishing")] Publishing = 6,
+        [Description("Published")] Published = 7,
+        [Description("Cancelled")] Cancelled = 8
     }
 
     /// <summary>
     /// Status a project stored before the migration to asset statuses; 0 (Draft) is editable.
+    /// A cancelled project has AssetEnum's Cancelled code, which the lists test.
     /// </summary>
     [Serializable]
     public enum ProjectEnum
@@ -42,8 +45,8 @@ namespace Garveno.Translate
         Translated = 5,
         Imported = 6,
         Completed = 7,
-        Cancelled = 8,
-        CancelledAndLastUpdate = 9
+        Cancelled = AssetEnum.Cancelled,
+        CancelledAndLastUpdate = Cancelled
     }
 
     /// <summary>

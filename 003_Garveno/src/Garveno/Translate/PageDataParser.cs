@@ -329,7 +329,7 @@ namespace Garveno.Translate
             // The asset entry is created under the project in the master language, whatever the
             // source or target language.
             TranslationProjectAsset assetMap = _contentRepository.GetDefault<TranslationProjectAsset>(translationProject.ContentLink, _buildHelper.GetMasterLanguage());
-            assetMap.ItemRef = contentReference;
+            assetMap.ItemRef = contentReference.ToReferenceWithoutVersion();
             assetMap.TargetLanguage = LanguageMapping.Get(targetLanguage, _languageMappingXml);
             assetMap.EPiServerTargetLanguage = targetLanguage;
             assetMap.AssetID = assetId;

@@ -38,16 +38,16 @@ namespace Garveno.Translate
     }
 
     /// <summary>
-    /// Status codes of the queue route (TranslationBackgroundWorkJob), which follow ProjectEnum:
-    /// Ready is an editable project, Manual one that an editor has asked to send.
+    /// Status codes of the queue route (TranslationBackgroundWorkJob), the Status values: Ready is
+    /// an editable project, Manual one that an editor has asked to send.
     /// </summary>
     public enum TranslationProjectStatus
     {
-        Ready = ProjectEnum.Draft,
-        Sending = ProjectEnum.Sending,
-        Waiting = ProjectEnum.InTranslation,
-        Downloaded = ProjectEnum.Translated,
-        Completed = ProjectEnum.Completed,
-        Manual = 10
+        Ready = Status.New,
+        Sending = Status.InProgressToBeSentForTranslation,
+        Waiting = Status.TranslationInProgress,
+        Downloaded = Status.Imported,
+        Completed = Status.Published,
+        Manual = Status.OrderedToBeTranslated
     }
 }

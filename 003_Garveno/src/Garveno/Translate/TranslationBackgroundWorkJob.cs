@@ -120,6 +120,10 @@ namespace Garveno.Translate
 
             DoProjectSend(contentRepository, workspace);
 
+            // Projects resubmitted from the project store (Sending) go out through the content API.
+            ServiceHelper.SetApiSetting(ConnectorHelper.GetApiAccessSetting(workspace).GetAwaiter().GetResult());
+            ServiceHelper.StartProjectSend().GetAwaiter().GetResult();
+
             return "Cycle has been run";
         }
 
@@ -232,6 +236,7 @@ namespace Garveno.Translate
                     // ImportedDate is only set when both the deserialization and the save
                     // succeeded.
                     asset.ImportedDate = DateTime.UtcNow;
+                    asset.AssetStatus = AssetEnum.Imported;
                 }
                 catch (Exception e)
                 {

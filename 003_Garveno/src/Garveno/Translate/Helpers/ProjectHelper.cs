@@ -481,8 +481,7 @@ namespace Garveno.Translate.Helpers
                     await _instanceContentApiService.DeleteTransactionJob(_apiSetting.AuthProvider, project.JobId).ConfigureAwait(false);
 
                 logger.LogDebug("Deleted project " + project.Name + " - projectId: " + project.JobId);
-                // Plain Cancelled is not the code ProjectHasCancelled checks, but GetStatus shows
-                // it as Cancelled and returns at once.
+                // GetStatus shows Cancelled and returns at once; ProjectHasCancelled stops later calls.
                 project.Status = (int)ProjectEnum.Cancelled;
                 project.StatusStr = Constants.ProjectStatus.Cancelled;
                 project.PercentageCompleted = 0;

@@ -48,8 +48,7 @@ namespace Garveno.Translate.Helpers
 
         public static bool ProjectHasCancelled(TranslationProject translationProject, ResultModel resultmodel)
         {
-            // Only CancelledAndLastUpdate counts here. The plain Cancelled code that DeleteAsync
-            // writes passes this check.
+            // CancelledAndLastUpdate is the Cancelled code that DeleteAsync writes too.
             if (translationProject.Status == (int)ProjectEnum.CancelledAndLastUpdate)
             {
                 resultmodel.Error = true;
