@@ -13,6 +13,7 @@ using EPiServer.Framework.Initialization;
 using EPiServer.Packaging;
 using EPiServer.Security;
 using EPiServer.ServiceLocation;
+using EPiServer.Shell.ContentQuery;
 using EPiServer.Web;
 using Garveno.Translate;
 using Mediachase.Commerce.Catalog;
@@ -44,6 +45,7 @@ namespace Start
                 .Register<IContentSecurityRepository>(new InMemoryContentSecurityRepository())
                 .Register<IPublishedStateAssessor>(new PublishedStateAssessor())
                 .Register<IBlobFactory>(new MemoryBlobFactory())
+                .Register<IContentQueryHelper>(new ContentQueryHelper())
                 .Register(new ReferenceConverter(catalog));
             var addOn = typeof(Workspace).Assembly;
             foreach (var type in addOn.GetTypes())

@@ -11,6 +11,7 @@ using EPiServer.Core;
 using EPiServer.DataAccess;
 using EPiServer.PlugIn;
 using EPiServer.Security;
+using EPiServer.Shell.ContentQuery;
 using EPiServer.Shell.ObjectEditing;
 using EPiServer.Shell.Services.Rest;
 using Garveno.Translate;
@@ -29,6 +30,8 @@ namespace Start
     ///   job NAME                                         run a [ScheduledPlugIn] job's Execute
     ///   platform                                         let the queue provider answer
     ///   select TYPE PROPERTY                             list the choices of a property's selection factory
+    ///   query NAME                                       run the content query of that name (as the edit-mode
+    ///                                                    UI does) and print the content it returns
     /// State lives for the run; bucket folders lie under ./.data, queue folders under ./queues.
     /// </summary>
     public static class Program
@@ -93,6 +96,11 @@ namespace Start
                     var factory = property.GetCustomAttributes().Select(a => (a as SelectOneAttribute)?.SelectionFactoryType ?? (a as SelectManyAttribute)?.SelectionFactoryType).First(t => t != null);
                     var metadata = new ExtendedMetadata { PropertyName = property.Name, Attributes = property.GetCustomAttributes() };
                     return JsonConvert.SerializeObject(((ISelectionFactory)host.Container.GetInstance(factory)).GetSelections(metadata), Json);
+                case "query":
+                    var query = host.Container.GetInstance<IContentQuery>();
+                    if (query.Name != words[1])
+                        throw new ArgumentException("no content query " + words[1]);
+                    return string.Join(Environment.NewLine, query.ExecuteQuery(new ContentQueryParameters()).Select(c => c.ContentLink + " " + c.Name));
                 case "platform":
                     host.AnswerFromPlatform();
                     return "answered";

@@ -22,7 +22,11 @@ namespace EPiServer.Core
         public static ContentReference RootPage { get; set; } = new ContentReference(1);
         public static ContentReference WasteBasket { get; set; } = new ContentReference(2);
         public static ContentReference GlobalBlockFolder { get; set; } = new ContentReference(3);
-        public static ContentReference StartPage { get; set; } = EmptyReference;
+        /// <summary>The current site's start page, as the CMS reads it from the site definition.</summary>
+        public static ContentReference StartPage
+        {
+            get { return Web.SiteDefinition.Current?.StartPage ?? EmptyReference; }
+        }
 
         public ContentReference() { }
         public ContentReference(int contentID) : this(contentID, 0, null) { }
@@ -428,9 +432,11 @@ namespace EPiServer.Core
         private enum Mode { Branch, Master, AutoDetect }
         private readonly Mode _mode;
 
+        private readonly string _languageBranch;
+
         public LanguageSelector(string languageBranch)
         {
-            LanguageBranch = languageBranch;
+            _languageBranch = languageBranch;
         }
 
         private LanguageSelector(Mode mode)
@@ -438,7 +444,11 @@ namespace EPiServer.Core
             _mode = mode;
         }
 
-        public string LanguageBranch { get; }
+        /// <summary>The named branch; for auto detect, the language of the current request.</summary>
+        public string LanguageBranch
+        {
+            get { return _mode == Mode.AutoDetect ? ContentLanguage.PreferredCulture?.Name : _languageBranch; }
+        }
 
         public CultureInfo Language
         {
@@ -479,7 +489,7 @@ namespace EPiServer.Core
 
         public override string ToString()
         {
-            return LanguageBranch ?? _mode.ToString();
+            return _languageBranch ?? _mode.ToString();
         }
     }
 

@@ -189,6 +189,11 @@ namespace EPiServer.Shell.ContentQuery
     public interface IContentQueryHelper
     {
     }
+
+    /// <summary>The host's helper for content queries; the add-on's query calls none of its members.</summary>
+    public class ContentQueryHelper : IContentQueryHelper
+    {
+    }
 }
 
 namespace EPiServer.Shell.Search

@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Text;
 using EPiServer;
 using EPiServer.Core;
 using EPiServer.DataAccess;
 using EPiServer.Security;
 using Garveno.Translate;
+using Newtonsoft.Json.Linq;
 using Start;
 using Xunit;
 
@@ -26,23 +28,38 @@ namespace Backend.Tests
         public void Dispose() => _host.Dispose();
 
         [Theory]
-        [InlineData("store workspacestore get", "\"Result\": \"Get\"")]
-        [InlineData("store settingstore get", "\"pageRef\": \"5\"")]
-        [InlineData("store translationprojectstore get 8", "\"Id\": \"8\"")]
-        [InlineData("store translationprojectliststore get 5", "\"ProjectName\": \"Docs\"")]
-        [InlineData("store translationprojecteditorstore get 8", "\"Name\": \"Teaser\"")]
-        [InlineData("store projectassetliststore get 8", "\"recordsTotal\": 0")]
-        [InlineData("store projecttranslationlanguageliststore get 8", "\"data\": []")]
-        [InlineData("store publishprojectstore get", "\"Get\"")]
-        [InlineData("store publishprojectlanguagestore get", "\"Get\"")]
-        [InlineData("store importprojectstore get", "\"Get\"")]
-        [InlineData("store translationprojecttreestore get -1;8", "\"Name\": \"Start\"")]
-        [InlineData("store translationprojectblocktreestore get -1;8", "\"Name\": \"For All Sites\"")]
-        [InlineData("store translationsearchitemsstore get 8;Start", "\"Error\": false")]
-        [InlineData("store translationprojectasseterrorlogsliststore get 0 10 ProjectName asc {}", "\"recordsTotal\": 0")]
-        public void StoreAnswersItsGetFromSavedContent(string command, string expected)
+        [InlineData("contentdata:///9_9", "store workspacestore post")]
+        [InlineData("\"pageRef\": \"5\"", "store settingstore get")]
+        [InlineData("\"ProjectName\": \"Docs\"", "store translationprojectliststore get 5")]
+        [InlineData("\"Name\": \"Teaser\"", "store translationprojecteditorstore get 8")]
+        [InlineData("\"Name\": \"Teaser\"", "store translationprojectstore post 8", "store projectassetliststore get 8 sv-SE")]
+        [InlineData("\"Name\": \"Start\"", "store translationprojecttreestore get -1;8")]
+        [InlineData("\"Name\": \"For All Sites\"", "store translationprojectblocktreestore get -1;8")]
+        [InlineData("\"Type\": \"Block\"", "store translationprojectstore post 8", "store translationprojectasseterrorlogsliststore get 0 10 Created desc {}")]
+        [InlineData("8_8 Docs|___|0|___|0|___|False|___|na", "query WorkspaceQuery")]
+        public void StoreAnswersFromSavedContent(string expected, params string[] commands)
         {
-            Assert.Contains(expected, Program.Run(_host, command));
+            string answer = null;
+            foreach (var command in commands)
+                answer = Program.Run(_host, command);
+            Assert.Contains(expected, answer);
+        }
+
+        [Fact]
+        public void SearchFindsPagesByNameUnderTheStartPage()
+        {
+            Assert.Contains("\"Name\": \"Start\"", Program.Run(_host, "store translationsearchitemsstore get 8;Start"));
+            Assert.Contains("\"Result\": []", Program.Run(_host, "store translationsearchitemsstore get 8;Nothing"));
+        }
+
+        [Fact]
+        public void ErrorLogExportWritesTheCreatedDisplayText()
+        {
+            Program.Run(_host, "store translationprojectstore post 8");
+            var answer = JObject.Parse(Program.Run(_host, "store translationprojectasseterrorlogsliststore post {}"));
+            var csv = Encoding.UTF8.GetString(Convert.FromBase64String((string)answer["Result"])).Split('\n');
+            Assert.StartsWith("AssetID,Created,", csv[0]);
+            Assert.Matches(@"^[^,]+,\d\d/\d\d/\d{4} \d\d:\d\d,", csv[1]);
         }
 
         [Fact]

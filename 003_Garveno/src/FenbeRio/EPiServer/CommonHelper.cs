@@ -4,6 +4,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using EPiServer.Shell.Services.Rest;
+using FenbeRio.EPiServer.Workspace.RestStores.Models;
 
 namespace FenbeRio.EPiServer
 {
@@ -36,7 +37,8 @@ namespace FenbeRio.EPiServer
 
         public static string ToCsvString(object item, IEnumerable<PropertyInfo> columns)
         {
-            return string.Join(",", columns.Select(c => Escape(Convert.ToString(c.GetValue(item)))));
+            // A date column (TypeDateTime) is written as its display text.
+            return string.Join(",", columns.Select(c => c.GetValue(item)).Select(v => Escape(v is TypeDateTime date ? date.Display : Convert.ToString(v))));
         }
 
         /// <summary>A value holding a comma, quote or line break is quoted, its quotes doubled.</summary>
@@ -52,7 +54,7 @@ namespace FenbeRio.EPiServer
     {
         /// <summary>
         /// Sorts by the property that the column names (ignoring case); an empty or unknown column
-        /// leaves the order as it is.
+        /// leaves the order as it is. A date column (TypeDateTime) sorts by its timestamp.
         /// </summary>
         public static IQueryable<T> OrderBy<T>(this IQueryable<T> source, SortColumn sortColumn)
         {
@@ -61,9 +63,12 @@ namespace FenbeRio.EPiServer
             if (property == null)
                 return source;
             var parameter = Expression.Parameter(typeof(T), "x");
-            var key = Expression.Lambda(Expression.Property(parameter, property), parameter);
+            Expression value = Expression.Property(parameter, property);
+            if (property.PropertyType == typeof(TypeDateTime))
+                value = Expression.Property(value, nameof(TypeDateTime.Timestamp));
+            var key = Expression.Lambda(value, parameter);
             var call = Expression.Call(typeof(Queryable), sortColumn.SortDescending ? "OrderByDescending" : "OrderBy",
-                new[] { typeof(T), property.PropertyType }, source.Expression, Expression.Quote(key));
+                new[] { typeof(T), value.Type }, source.Expression, Expression.Quote(key));
             return source.Provider.CreateQuery<T>(call);
         }
     }
