@@ -52,11 +52,11 @@ namespace TranslationPlatform
             Route("PUT", "v1/jobs/([^/]+)/requests/(approve|reject)", (m, c) => Review(Job(m), Body(c), m.Groups[2].Value == "approve"));
             Route("GET", "v1/jobs/([^/]+)/requests/([^/]+)", (m, c) => Request(m));
             Route("GET", "v1/jobs/([^/]+)/requests/([^/]+)/retrievefile", (m, c) => _files[(string)Request(m)["TargetFmsFileId"] ?? throw new KeyNotFoundException()]);
-            Route("GET", "v1/jobs/([^/]+)/requests/([^/]+)/retrieve", (m, c) => new JArray());
+            Route("GET", "v1/jobs/([^/]+)/requests/([^/]+)/retrieve", (m, c) => Delivered(Request(m)));
             Route("POST", "v1/jobs/([^/]+)/sourcefiles", (m, c) => NewSourceFile(Job(m), c.Request.QueryString["fileName"]));
             Route("GET", "v1/jobs/([^/]+)/sourcefiles/([^/]+)/retrieve", (m, c) => _files[m.Groups[2].Value]);
-            Route("POST", "v1/jobs/([^/]+)/(supportassets|sourcecontent)", (m, c) => { Job(m); var asset = Body(c); asset["SupportAssetId"] = NewId(); return asset; });
-            Route("PUT", "v1/jobs/([^/]+)/tm/updatefile", (m, c) => { Job(m); return new JObject(); });
+            Route("POST", "v1/jobs/([^/]+)/(supportassets|sourcecontent)", (m, c) => { Job(m); return Body(c); });
+            Route("PUT", "v1/jobs/([^/]+)/tm/updatefile", (m, c) => { Job(m)["TranslationMemory"] = Body(c); return Job(m); });
             Route("GET", "v1/jobs/([^/]+)/statusupdates", (m, c) => _updates.Where(u => u["JobId"].ToString() == m.Groups[1].Value).ToArray());
             Route("GET", "v1/statusupdates", (m, c) => Embedded("statusUpdates", _updates));
             Route("PUT", "v1/statusupdates/([^/]+)/acknowledge", (m, c) => Acknowledge(m.Groups[1].Value));
@@ -258,6 +258,18 @@ namespace TranslationPlatform
                 ["HasError"] = false
             });
             return job;
+        }
+
+        /// <summary>A request's delivered translation as content: none before the job is submitted.</summary>
+        private JArray Delivered(JObject request)
+        {
+            var file = (string)request["TargetFmsFileId"];
+            return file == null ? new JArray() : new JArray(new JObject
+            {
+                ["RequestId"] = request["RequestId"],
+                ["TargetNativeLanguageCode"] = request["TargetNativeLanguageCode"],
+                ["Content"] = Encoding.UTF8.GetString(_files[file])
+            });
         }
 
         /// <summary>The file with "[language] " before the data of each property to translate.</summary>

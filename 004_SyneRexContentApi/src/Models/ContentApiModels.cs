@@ -122,7 +122,6 @@ namespace SyneRex.ContentApi.Models
 
     public class SupportAsset : CreateSupportAsset
     {
-        public string SupportAssetId { get; set; }
     }
 
     public class StatusUpdate

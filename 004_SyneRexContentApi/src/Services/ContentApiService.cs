@@ -21,14 +21,11 @@ namespace SyneRex.ContentApi.Services
         Task<TranslationJob> PutJobArchive(string accessToken, string jobId);
         Task<TranslationJob> PutJobUnArchive(string accessToken, string jobId);
         Task<TranslationRequest> GetRequests(string accessToken, string jobId);
-        Task<Request> GetRequest(string accessToken, string jobId, string requestId);
         Task<TranslationRequest> PostRequestAdds(string accessToken, string jobId, CreateRequestFileAndKeyValue request);
         Task<TranslationRequest> PostRequestAddFile(string accessToken, string jobId, CreateRequestFile request);
         Task<TranslationRequest> PutApproveTranslatedAssets(string accessToken, string jobId, ArrayOfRequestIds requestIds);
         Task<SourceFile> PostSourceFile(string accessToken, SourceFile sourceFileInfo, byte[] fileBytes, string storageOption, string networkSharePath);
-        Task<byte[]> GetTranslatedFileAsBytes(string accessToken, string jobId, string requestId);
         Task<TranslationStatusUpdate> GetJobsStatusUpdates(string accessToken);
-        Task<StatusUpdate> PutStatusupdatesAcknowledge(string accessToken, string updateId);
         Task<SupportAsset> AddSupportAssetToJob(string accessToken, string jobId, CreateSupportAsset supportAsset);
     }
 
@@ -56,35 +53,80 @@ namespace SyneRex.ContentApi.Services
             return _repository.GetAccessTokenAuthor2();
         }
 
-        public void SetAuthentications(string accessToken) => _repository.SetAuthentication(accessToken);
+        public void SetAuthentications(string accessToken)
+        {
+            _repository.SetAuthentication(accessToken);
+        }
 
-        public Task<TranslationProvider> GetTranslationProviders(string accessToken) => With(accessToken).GetTranslationProviders();
+        public Task<TranslationProvider> GetTranslationProviders(string accessToken)
+        {
+            return With(accessToken).GetTranslationProviders();
+        }
 
-        public Task<Provider> GetProvider(string accessToken, string providerId) => With(accessToken).GetProvider(providerId);
+        public Task<Provider> GetProvider(string accessToken, string providerId)
+        {
+            return With(accessToken).GetProvider(providerId);
+        }
 
-        public Task<TranslationJob> PostTransactionJob(string accessToken, CreateJob job) => With(accessToken).PostTransactionJob(job);
+        public Task<TranslationJob> PostTransactionJob(string accessToken, CreateJob job)
+        {
+            return With(accessToken).PostTransactionJob(job);
+        }
 
-        public Task<TranslationJob> SubmitTransactionJob(string accessToken, string jobId, string providerId) => With(accessToken).SubmitTransactionJob(jobId, providerId);
+        public Task<TranslationJob> SubmitTransactionJob(string accessToken, string jobId, string providerId)
+        {
+            return With(accessToken).SubmitTransactionJob(jobId, providerId);
+        }
 
-        public Task<TranslationJob> SubmitCompleteTransactionJob(string accessToken, string jobId) => With(accessToken).SubmitCompleteTransactionJob(jobId);
+        public Task<TranslationJob> SubmitCompleteTransactionJob(string accessToken, string jobId)
+        {
+            return With(accessToken).SubmitCompleteTransactionJob(jobId);
+        }
 
-        public Task<TranslationJob> GetTransactionJob(string accessToken, string jobId) => With(accessToken).GetTransactionJob(jobId);
+        public Task<TranslationJob> GetTransactionJob(string accessToken, string jobId)
+        {
+            return With(accessToken).GetTransactionJob(jobId);
+        }
 
-        public Task<bool> DeleteTransactionJob(string accessToken, string jobId) => With(accessToken).DeleteTransactionJob(jobId);
+        public Task<bool> DeleteTransactionJob(string accessToken, string jobId)
+        {
+            return With(accessToken).DeleteTransactionJob(jobId);
+        }
 
-        public Task<TranslationJob> PutJobArchive(string accessToken, string jobId) => With(accessToken).PutJobArchive(jobId);
+        public Task<TranslationJob> PutJobArchive(string accessToken, string jobId)
+        {
+            return With(accessToken).PutJobArchive(jobId);
+        }
 
-        public Task<TranslationJob> PutJobUnArchive(string accessToken, string jobId) => With(accessToken).PutJobUnArchive(jobId);
+        public Task<TranslationJob> PutJobUnArchive(string accessToken, string jobId)
+        {
+            return With(accessToken).PutJobUnArchive(jobId);
+        }
 
-        public Task<TranslationRequest> GetRequests(string accessToken, string jobId) => With(accessToken).GetRequests(jobId);
+        public Task<TranslationRequest> GetRequests(string accessToken, string jobId)
+        {
+            return With(accessToken).GetRequests(jobId);
+        }
 
-        public Task<Request> GetRequest(string accessToken, string jobId, string requestId) => With(accessToken).GetRequest(jobId, requestId);
+        public Task<Request> GetRequest(string accessToken, string jobId, string requestId)
+        {
+            return With(accessToken).GetRequest(jobId, requestId);
+        }
 
-        public Task<TranslationRequest> PostRequestAdds(string accessToken, string jobId, CreateRequestFileAndKeyValue request) => With(accessToken).PostRequestAdds(jobId, request);
+        public Task<TranslationRequest> PostRequestAdds(string accessToken, string jobId, CreateRequestFileAndKeyValue request)
+        {
+            return With(accessToken).PostRequestAdds(jobId, request);
+        }
 
-        public Task<TranslationRequest> PostRequestAddFile(string accessToken, string jobId, CreateRequestFile request) => With(accessToken).PostRequestAddFile(jobId, request);
+        public Task<TranslationRequest> PostRequestAddFile(string accessToken, string jobId, CreateRequestFile request)
+        {
+            return With(accessToken).PostRequestAddFile(jobId, request);
+        }
 
-        public Task<TranslationRequest> PutApproveTranslatedAssets(string accessToken, string jobId, ArrayOfRequestIds requestIds) => With(accessToken).PutApproveTranslatedAssets(jobId, requestIds);
+        public Task<TranslationRequest> PutApproveTranslatedAssets(string accessToken, string jobId, ArrayOfRequestIds requestIds)
+        {
+            return With(accessToken).PutApproveTranslatedAssets(jobId, requestIds);
+        }
 
         /// <summary>
         /// Registers the file with the job, then uploads its bytes to the file store: by a
@@ -111,11 +153,20 @@ namespace SyneRex.ContentApi.Services
             }
         }
 
-        public Task<TranslationStatusUpdate> GetJobsStatusUpdates(string accessToken) => With(accessToken).GetJobsStatusUpdates();
+        public Task<TranslationStatusUpdate> GetJobsStatusUpdates(string accessToken)
+        {
+            return With(accessToken).GetJobsStatusUpdates();
+        }
 
-        public Task<StatusUpdate> PutStatusupdatesAcknowledge(string accessToken, string updateId) => With(accessToken).PutStatusupdatesAcknowledge(updateId);
+        public Task<StatusUpdate> PutStatusupdatesAcknowledge(string accessToken, string updateId)
+        {
+            return With(accessToken).PutStatusupdatesAcknowledge(updateId);
+        }
 
-        public Task<SupportAsset> AddSupportAssetToJob(string accessToken, string jobId, CreateSupportAsset supportAsset) => With(accessToken).AddSupportAssetToJob(jobId, supportAsset);
+        public Task<SupportAsset> AddSupportAssetToJob(string accessToken, string jobId, CreateSupportAsset supportAsset)
+        {
+            return With(accessToken).AddSupportAssetToJob(jobId, supportAsset);
+        }
 
         private IContentApiRepository With(string accessToken)
         {

@@ -1,6 +1,5 @@
 using System;
 using com.garnonex.model.Event;
-using com.garnonex.model.enm;
 using System.Xml;
 namespace com.garnonex.model.Event
 {

@@ -3,7 +3,6 @@ namespace com.garnonex.service.Event
     /// <summary>Polls a queue and hands each event to its receiver.</summary>
     public interface EventListener
     {
-        void checkMessages(int maxMessages);
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ namespace Garveno.Translate
     //http://world.episerver.com/documentation/Items/Developers-Guide/EPiServer-Framework/9/Services/Adding-RESTful-Services/
 
     [RestStore("publishprojectstore")]
-    public partial class PublishProjectStore : RestControllerBase
+    public class PublishProjectStore : RestControllerBase
     {
         public RestResult Get()
         {

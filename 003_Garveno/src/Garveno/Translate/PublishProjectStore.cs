@@ -17,7 +17,7 @@ using EPiServer.Core;
 namespace Garveno.Translate
 {
     [RestStore("publishprojectstore")]
-    public partial class PublishProjectStore : RestControllerBase
+    public class PublishProjectStore : RestControllerBase
     {
         /// <summary>
         /// Method accept get request for project store

@@ -11,7 +11,7 @@ using Garveno.Translate.Extensions;
 namespace Garveno.Translate
 {
     [RestStore("translationsearchitemsstore")]
-    public partial class SearchItemsStore : RestControllerBase
+    public class SearchItemsStore : RestControllerBase
     {
         public RestResult Get(string id)
         {

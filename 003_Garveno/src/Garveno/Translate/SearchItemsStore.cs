@@ -18,7 +18,7 @@ using Garveno.Translate.Helpers;
 namespace Garveno.Translate
 {
     [RestStore("translationsearchitemsstore")]
-    public partial class SearchItemsStore : RestControllerBase
+    public class SearchItemsStore : RestControllerBase
     {
         /// <summary>
         /// Method accept get request for search item store

@@ -10,7 +10,7 @@ using System.Globalization;
 namespace Garveno.Translate
 {
     [RestStore("settingstore")]
-    public partial class SettingStore : RestControllerBase
+    public class SettingStore : RestControllerBase
     {
         public RestResult Get()
         {

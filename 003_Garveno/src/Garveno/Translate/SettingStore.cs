@@ -16,7 +16,7 @@ using FenbeRio.EPiServer;
 namespace Garveno.Translate
 {
     [RestStore("settingstore")]
-    public partial class SettingStore : RestControllerBase
+    public class SettingStore : RestControllerBase
     {
         public RestResult Get()
         {

@@ -11,7 +11,7 @@ namespace Garveno.Translate
     //http://world.episerver.com/documentation/Items/Developers-Guide/EPiServer-Framework/9/Services/Adding-RESTful-Services/
 
     [RestStore("translationprojectstore")]
-    public partial class TranslationProjectStore : RestControllerBase
+    public class TranslationProjectStore : RestControllerBase
     {
 
         public RestResult Get(String id)

@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 namespace Garveno.Translate
 {
   [RestStore("translationprojectstore")]
-  public partial class TranslationProjectStore : RestControllerBase
+  public class TranslationProjectStore : RestControllerBase
   {
     public RestResult Get(string id)
     {

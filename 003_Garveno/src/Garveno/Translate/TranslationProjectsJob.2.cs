@@ -25,7 +25,7 @@ namespace Garveno.Translate {
     /// than through an instance.
     /// </summary>
     [ScheduledPlugIn(DisplayName = "Translation projects updater", Description = "Updates translation projects")]
-    public partial class TranslationProjectsJob {
+    public class TranslationProjectsJob {
         private static string _typeName = "Garveno/Translate/TranslationProjectsJob";
 
         // Using field to cache AssemblyName, since it's rather expensive to calculate by reflection

@@ -42,7 +42,7 @@ namespace Garveno.Translate
     /// because the registration sets IsStaticMethod.
     /// </summary>
     [ScheduledPlugIn(DisplayName = "Translation projects updater", Description = "Updates translation projects")]
-    public partial class TranslationProjectsJob
+    public class TranslationProjectsJob
     {
         /// <summary>
         /// Used to timestamp the re-delivery entries written to asset and project logs.

@@ -12,7 +12,7 @@ using Garveno.Translate.Extensions;
 namespace Garveno.Translate
 {
     [RestStore("translationprojecttreestore")]
-    public partial class TreeStore : RestControllerBase
+    public class TreeStore : RestControllerBase
     {
         public RestResult Get(string id)
         {

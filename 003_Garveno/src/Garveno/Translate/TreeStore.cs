@@ -16,7 +16,7 @@ using FenbeRio.Workspace.Helpers;
 namespace Garveno.Translate
 {
     [RestStore("translationprojecttreestore")]
-    public partial class TreeStore : RestControllerBase
+    public class TreeStore : RestControllerBase
     {
         public RestResult Get(string id)
         {

@@ -19,7 +19,7 @@ namespace Garveno.Translate
     /// Display channel that switches on whenever the request carries a "wp" parameter, whatever its
     /// value.
     /// </summary>
-    public partial class WorkspaceChannel : DisplayChannel
+    public class WorkspaceChannel : DisplayChannel
     {
         public override string ChannelName
         {

@@ -9,7 +9,7 @@ using System.Web;
 
 namespace Garveno.Translate
 {
-    public partial class WorkspaceChannel : DisplayChannel
+    public class WorkspaceChannel : DisplayChannel
     {
         public override string ChannelName
         {

@@ -5,8 +5,6 @@ namespace com.garnonex.model.Event
     /// <summary>An event exchanged with the platform (implemented by AbsEvent).</summary>
     public interface IEvent
     {
-        string getEventId();
-        string validate();
     }
 }
 

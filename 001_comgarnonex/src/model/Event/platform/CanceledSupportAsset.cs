@@ -1,3 +1,4 @@
+using System;
 using System.Xml;
 
 namespace com.garnonex.model.Event.platform
@@ -7,18 +8,28 @@ namespace com.garnonex.model.Event.platform
     /// </summary>
     public class CanceledSupportAsset : AbsEvent
     {
-        private string supportAssetId;
+        private String supportAssetId;
 
-        public string getSupportAssetId() { return supportAssetId; }
+        public String getSupportAssetId()
+        {
+            return supportAssetId;
+        }
 
-        public void setSupportAssetId(string supportAssetId) { this.supportAssetId = supportAssetId; }
+        public void setSupportAssetId(String supportAssetId)
+        {
+            this.supportAssetId = supportAssetId;
+        }
 
         protected override void parseNode(XmlNode childNode)
         {
-            if (childNode.Name.ToLower() == "supportAssetId".ToLower()) setSupportAssetId(childNode.InnerText);
+            if (childNode.Name.ToLower() == "supportAssetId".ToLower())
+            {
+                setSupportAssetId(childNode.InnerText);
+                return;
+            }
         }
 
-        protected override string getJavaTagName()
+        protected override String getJavaTagName()
         {
             return "com.garnonex.model.event.platform.CanceledSupportAsset";
         }
@@ -28,7 +39,7 @@ namespace com.garnonex.model.Event.platform
             appendElement(doc, root, "supportAssetId", getSupportAssetId());
         }
 
-        public static string RanderToXML(CanceledSupportAsset eventObject)
+        public static String RanderToXML(CanceledSupportAsset eventObject)
         {
             return toXml(eventObject);
         }

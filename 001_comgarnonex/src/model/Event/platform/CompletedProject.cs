@@ -1,3 +1,4 @@
+using System;
 using System.Xml;
 
 namespace com.garnonex.model.Event.platform
@@ -7,24 +8,44 @@ namespace com.garnonex.model.Event.platform
     /// </summary>
     public class CompletedProject : AbsEvent
     {
-        private string projectId;
-        private string projectNativeId;
+        private String projectId;
+        private String projectNativeId;
 
-        public string getProjectId() { return projectId; }
+        public String getProjectId()
+        {
+            return projectId;
+        }
 
-        public void setProjectId(string projectId) { this.projectId = projectId; }
+        public void setProjectId(String projectId)
+        {
+            this.projectId = projectId;
+        }
 
-        public string getProjectNativeId() { return projectNativeId; }
+        public String getProjectNativeId()
+        {
+            return projectNativeId;
+        }
 
-        public void setProjectNativeId(string projectNativeId) { this.projectNativeId = projectNativeId; }
+        public void setProjectNativeId(String projectNativeId)
+        {
+            this.projectNativeId = projectNativeId;
+        }
 
         protected override void parseNode(XmlNode childNode)
         {
-            if (childNode.Name.ToLower() == "projectId".ToLower()) setProjectId(childNode.InnerText);
-            if (childNode.Name.ToLower() == "projectNativeId".ToLower()) setProjectNativeId(childNode.InnerText);
+            if (childNode.Name.ToLower() == "projectId".ToLower())
+            {
+                setProjectId(childNode.InnerText);
+                return;
+            }
+            if (childNode.Name.ToLower() == "projectNativeId".ToLower())
+            {
+                setProjectNativeId(childNode.InnerText);
+                return;
+            }
         }
 
-        protected override string getJavaTagName()
+        protected override String getJavaTagName()
         {
             return "com.garnonex.model.event.platform.CompletedProject";
         }
@@ -35,7 +56,7 @@ namespace com.garnonex.model.Event.platform
             appendElement(doc, root, "projectNativeId", getProjectNativeId());
         }
 
-        public static string RanderToXML(CompletedProject eventObject)
+        public static String RanderToXML(CompletedProject eventObject)
         {
             return toXml(eventObject);
         }

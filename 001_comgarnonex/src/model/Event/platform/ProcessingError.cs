@@ -1,3 +1,4 @@
+using System;
 using System.Xml;
 
 namespace com.garnonex.model.Event.platform
@@ -7,24 +8,44 @@ namespace com.garnonex.model.Event.platform
     /// </summary>
     public class ProcessingError : AbsEvent
     {
-        private string errorMessage;
-        private string errorDetails;
+        private String errorMessage;
+        private String errorDetails;
 
-        public string getErrorMessage() { return errorMessage; }
+        public String getErrorMessage()
+        {
+            return errorMessage;
+        }
 
-        public void setErrorMessage(string errorMessage) { this.errorMessage = errorMessage; }
+        public void setErrorMessage(String errorMessage)
+        {
+            this.errorMessage = errorMessage;
+        }
 
-        public string getErrorDetails() { return errorDetails; }
+        public String getErrorDetails()
+        {
+            return errorDetails;
+        }
 
-        public void setErrorDetails(string errorDetails) { this.errorDetails = errorDetails; }
+        public void setErrorDetails(String errorDetails)
+        {
+            this.errorDetails = errorDetails;
+        }
 
         protected override void parseNode(XmlNode childNode)
         {
-            if (childNode.Name.ToLower() == "errorMessage".ToLower()) setErrorMessage(childNode.InnerText);
-            if (childNode.Name.ToLower() == "errorDetails".ToLower()) setErrorDetails(childNode.InnerText);
+            if (childNode.Name.ToLower() == "errorMessage".ToLower())
+            {
+                setErrorMessage(childNode.InnerText);
+                return;
+            }
+            if (childNode.Name.ToLower() == "errorDetails".ToLower())
+            {
+                setErrorDetails(childNode.InnerText);
+                return;
+            }
         }
 
-        protected override string getJavaTagName()
+        protected override String getJavaTagName()
         {
             return "com.garnonex.model.event.platform.ProcessingError";
         }
@@ -35,7 +56,7 @@ namespace com.garnonex.model.Event.platform
             appendElement(doc, root, "errorDetails", getErrorDetails());
         }
 
-        public static string RanderToXML(ProcessingError eventObject)
+        public static String RanderToXML(ProcessingError eventObject)
         {
             return toXml(eventObject);
         }

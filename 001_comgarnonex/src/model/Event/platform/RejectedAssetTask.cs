@@ -1,3 +1,4 @@
+using System;
 using System.Xml;
 
 namespace com.garnonex.model.Event.platform
@@ -7,18 +8,28 @@ namespace com.garnonex.model.Event.platform
     /// </summary>
     public class RejectedAssetTask : AbsEvent
     {
-        private string assetTaskId;
+        private String assetTaskId;
 
-        public string getAssetTaskId() { return assetTaskId; }
+        public String getAssetTaskId()
+        {
+            return assetTaskId;
+        }
 
-        public void setAssetTaskId(string assetTaskId) { this.assetTaskId = assetTaskId; }
+        public void setAssetTaskId(String assetTaskId)
+        {
+            this.assetTaskId = assetTaskId;
+        }
 
         protected override void parseNode(XmlNode childNode)
         {
-            if (childNode.Name.ToLower() == "assetTaskId".ToLower()) setAssetTaskId(childNode.InnerText);
+            if (childNode.Name.ToLower() == "assetTaskId".ToLower())
+            {
+                setAssetTaskId(childNode.InnerText);
+                return;
+            }
         }
 
-        protected override string getJavaTagName()
+        protected override String getJavaTagName()
         {
             return "com.garnonex.model.event.platform.RejectedAssetTask";
         }
@@ -28,7 +39,7 @@ namespace com.garnonex.model.Event.platform
             appendElement(doc, root, "assetTaskId", getAssetTaskId());
         }
 
-        public static string RanderToXML(RejectedAssetTask eventObject)
+        public static String RanderToXML(RejectedAssetTask eventObject)
         {
             return toXml(eventObject);
         }

@@ -6,7 +6,6 @@ namespace FenbeRio.Common.Services
 {
     public interface IGarvenoLogService
     {
-        void SaveGarvenoLog(GarvenoLog log);
     }
 
     /// <summary>

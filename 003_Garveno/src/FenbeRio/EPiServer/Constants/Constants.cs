@@ -27,11 +27,20 @@ namespace FenbeRio.EPiServer.Constants
             _text = text;
         }
 
-        public static explicit operator int(ProjectStatus status) => status._code;
+        public static explicit operator int(ProjectStatus status)
+        {
+            return status._code;
+        }
 
-        public static implicit operator string(ProjectStatus status) => status._text;
+        public static implicit operator string(ProjectStatus status)
+        {
+            return status._text;
+        }
 
-        public override string ToString() => _text;
+        public override string ToString()
+        {
+            return _text;
+        }
     }
 
     public static class Common

@@ -8,7 +8,7 @@ namespace Garveno.Translate.Helpers
     /// Keeps one ClayTablet connection, opened with the workspace's source and target XML, for
     /// reading and deleting project messages.
     /// </summary>
-    public partial class ClayTabletHelper : IDisposable
+    public class ClayTabletHelper : IDisposable
     {
         private ClayTabletService _clayTabletService;
 

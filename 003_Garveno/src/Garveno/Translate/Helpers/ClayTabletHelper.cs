@@ -10,7 +10,7 @@ using System;
 
 namespace Garveno.Translate.Helpers
 {
-    public partial class ClayTabletHelper : IDisposable
+    public class ClayTabletHelper : IDisposable
     {
         ClayTabletService _clayTabletService;
 

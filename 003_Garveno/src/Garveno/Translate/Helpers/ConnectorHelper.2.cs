@@ -12,7 +12,7 @@ using Garveno.Translate.Extensions;
 
 namespace Garveno.Translate.Helpers
 {
-    internal static partial class ConnectorHelper
+    internal static class ConnectorHelper
     {
         /// <summary>
         /// Maps a CLR or property type name to the type tag sent for translation; null means the

@@ -44,7 +44,7 @@ namespace Garveno.Translate.Helpers
     using Xml;
     using TranslationProject = Garveno.Translate.TranslationProject;
 
-    internal static partial class ConnectorHelper
+    internal static class ConnectorHelper
     {
         /// <summary>
         /// Resolved through the service locator once, when the class is first initialized, so the

@@ -3,7 +3,7 @@ using FenbeRio.EPiServer75.Workspace.Helpers;
 
 namespace Garveno.Translate.Helpers
 {
-    public static partial class ContentReferenceHelper
+    public static class ContentReferenceHelper
     {
         /// <summary>
         /// Ids starting with "c" are catalog content: "c42" resolves catalog id 42 through

@@ -13,7 +13,7 @@ using FenbeRio.Workspace.Helpers;
 
 namespace Garveno.Translate.Helpers
 {
-    public static partial class ContentReferenceHelper
+    public static class ContentReferenceHelper
     {
         public static ContentReference GetContentReference(string id)
         {

@@ -9,7 +9,7 @@ using FenbeRio.EPiServer75.Workspace.Helpers;
 
 namespace Garveno.Translate.Helpers
 {
-    public static partial class SearchHelper
+    public static class SearchHelper
     {
         /// <summary>
         /// Lucene search for pages under the start page in the given language; failures are logged

@@ -17,7 +17,7 @@ using FenbeRio.Workspace.Helpers;
 
 namespace Garveno.Translate.Helpers
 {
-    public static partial class SearchHelper
+    public static class SearchHelper
     {
         public static IList<ContentData> DoSearch(string searchString, LanguageSelector languageSelector)
         {
