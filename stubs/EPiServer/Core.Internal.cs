@@ -63,11 +63,6 @@ namespace EPiServer.Core.Internal
             return Get<T>(contentLink, LanguageSelector.AutoDetect(true));
         }
 
-        public T Get<T>(ContentReference contentLink, CultureInfo language) where T : IContentData
-        {
-            return Get<T>(contentLink, new LanguageSelector(language.Name));
-        }
-
         /// <summary>Throws ContentNotFoundException for an unknown item; null when the language branch is missing.</summary>
         public T Get<T>(ContentReference contentLink, ILanguageSelector selector) where T : IContentData
         {
@@ -106,11 +101,6 @@ namespace EPiServer.Core.Internal
             return GetChildren<T>(contentLink, LanguageSelector.AutoDetect(true));
         }
 
-        public IEnumerable<T> GetChildren<T>(ContentReference contentLink, CultureInfo language) where T : IContentData
-        {
-            return GetChildren<T>(contentLink, new LanguageSelector(language.Name));
-        }
-
         public IEnumerable<T> GetChildren<T>(ContentReference contentLink, ILanguageSelector selector) where T : IContentData
         {
             var e = new ChildrenEventArgs(contentLink);
@@ -122,7 +112,6 @@ namespace EPiServer.Core.Internal
                     ids = _items.Values.Where(i => i.ParentID == contentLink.ID && i.ID != contentLink.ID).Select(i => i.ID).OrderBy(i => i).ToList();
                 e.ChildrenItems = ids.Select(id => Load(new ContentReference(id), selector, false)).Where(c => c != null).ToList();
             }
-            _events.RaiseLoadedChildren(e);
             return e.ChildrenItems.OfType<T>().ToList();
         }
 
@@ -148,11 +137,6 @@ namespace EPiServer.Core.Internal
         public IEnumerable<IContent> GetItems(IEnumerable<ContentReference> contentLinks, ILanguageSelector selector)
         {
             return contentLinks.Select(link => Load(link, selector, false)).Where(c => c != null).ToList();
-        }
-
-        public IEnumerable<IContent> GetItems(IEnumerable<ContentReference> contentLinks, CultureInfo language)
-        {
-            return GetItems(contentLinks, new LanguageSelector(language.Name));
         }
 
         public IEnumerable<IContent> GetAncestors(ContentReference contentLink)
@@ -200,10 +184,7 @@ namespace EPiServer.Core.Internal
                 foreach (var link in links.Where(l => l != null && targets.Contains(l.ID)))
                     result.Add(new ReferenceInformation
                     {
-                        OwnerID = version.Content.ContentLink.ToReferenceWithoutVersion(),
-                        OwnerName = version.Content.Name,
-                        OwnerLanguage = version.Language,
-                        ReferencedID = link.ToReferenceWithoutVersion()
+                        OwnerID = version.Content.ContentLink.ToReferenceWithoutVersion()
                     });
             }
             return result;
@@ -291,12 +272,6 @@ namespace EPiServer.Core.Internal
         {
             var baseAction = action & SaveAction.ActionMask;
             var isNew = ContentReference.IsNullOrEmpty(content.ContentLink);
-            var e = new SaveContentEventArgs(content, action);
-            _events.RaiseSavingContent(e);
-            if (baseAction == SaveAction.Publish)
-                _events.RaisePublishingContent(e);
-            if (e.CancelAction)
-                throw new EPiServerException(e.CancelReason ?? "The save was cancelled");
 
             lock (_lock)
             {
@@ -362,18 +337,11 @@ namespace EPiServer.Core.Internal
                 if (content is IChangeTrackable trackable)
                 {
                     trackable.Saved = version.Saved;
-                    trackable.Changed = version.Saved;
                     if (isNew)
                         trackable.Created = version.Saved;
                 }
                 version.Content = (IContent)((ContentData)content).CreateWritableClone();
             }
-
-            if (isNew)
-                _events.RaiseCreatedContent(new ContentEventArgs(content));
-            _events.RaiseSavedContent(new SaveContentEventArgs(content, action));
-            if (baseAction == SaveAction.Publish)
-                _events.RaisePublishedContent(new SaveContentEventArgs(content, action));
             return content.ContentLink;
         }
 
@@ -394,7 +362,6 @@ namespace EPiServer.Core.Internal
 
         public void Delete(ContentReference contentLink, bool forceDelete, AccessLevel access)
         {
-            var removed = contentLink.ToReferenceWithoutVersion();
             lock (_lock)
             {
                 FindItem(contentLink, true);
@@ -402,7 +369,6 @@ namespace EPiServer.Core.Internal
                     _items.Remove(descendent.ID);
                 _items.Remove(contentLink.ID);
             }
-            _events.RaiseDeletedContent(new ContentEventArgs(removed));
         }
 
         public void DeleteChildren(ContentReference contentLink, bool forceDelete, AccessLevel access)
@@ -412,24 +378,6 @@ namespace EPiServer.Core.Internal
                 children = _items.Values.Where(i => i.ParentID == contentLink.ID && i.ID != contentLink.ID).Select(i => i.ID).ToList();
             foreach (var child in children)
                 Delete(new ContentReference(child), forceDelete, access);
-        }
-
-        public void Move(ContentReference contentLink, ContentReference destination, AccessLevel requiredSourceAccess, AccessLevel requiredDestinationAccess)
-        {
-            lock (_lock)
-            {
-                var item = FindItem(contentLink, true);
-                FindItem(destination, true);
-                item.ParentID = destination.ID;
-                foreach (var version in item.Versions)
-                    version.Content.ParentLink = new ContentReference(destination.ID);
-            }
-            _events.RaiseMovedContent(new ContentEventArgs(contentLink) { TargetLink = destination });
-        }
-
-        public void MoveToWastebasket(ContentReference contentLink)
-        {
-            Move(contentLink, ContentReference.WasteBasket, AccessLevel.Delete, AccessLevel.NoAccess);
         }
 
         public T GetDefault<T>(ContentReference parentLink) where T : IContentData
@@ -448,7 +396,7 @@ namespace EPiServer.Core.Internal
             {
                 if (!_contentTypes.TryGetValue(typeof(T), out contentType))
                 {
-                    contentType = new ContentType { ID = _contentTypes.Count + 1, Name = typeof(T).Name, ModelType = typeof(T) };
+                    contentType = new ContentType { ID = _contentTypes.Count + 1, Name = typeof(T).Name };
                     _contentTypes.Add(typeof(T), contentType);
                 }
             }
@@ -527,19 +475,9 @@ namespace EPiServer.Core.Internal
             return List(contentLink).Where(v => v.LanguageBranch == languageBranch).ToList();
         }
 
-        public ContentVersion Load(ContentReference contentLink)
-        {
-            return List(contentLink).FirstOrDefault(v => v.ContentLink.WorkID == contentLink.WorkID);
-        }
-
         public ContentVersion LoadCommonDraft(ContentReference contentLink, string languageBranch)
         {
             return List(contentLink, languageBranch ?? MasterLanguageOf(contentLink)).FirstOrDefault(v => v.IsCommonDraft);
-        }
-
-        public ContentVersion LoadPublished(ContentReference contentLink, string languageBranch)
-        {
-            return List(contentLink, languageBranch ?? MasterLanguageOf(contentLink)).FirstOrDefault(v => v.Status == VersionStatus.Published);
         }
 
         public void SetCommonDraft(ContentReference contentLink)
@@ -553,15 +491,6 @@ namespace EPiServer.Core.Internal
             }
         }
 
-        void IContentVersionRepository.Delete(ContentReference contentLink)
-        {
-            lock (_lock)
-            {
-                var item = FindItem(contentLink, true);
-                item.Versions.RemoveAll(v => v.WorkID == contentLink.WorkID);
-            }
-        }
-
         private string MasterLanguageOf(ContentReference contentLink)
         {
             lock (_lock)
@@ -571,7 +500,7 @@ namespace EPiServer.Core.Internal
         private static ContentVersion ToContentVersion(Item item, Version version)
         {
             return new ContentVersion(new ContentReference(item.ID, version.WorkID), version.Content.Name, version.Status, version.Saved,
-                (version.Content as IChangeTrackable)?.ChangedBy, null, 0, version.Language, version.Language == item.MasterLanguage, version.IsCommonDraft);
+                version.Language, version.IsCommonDraft);
         }
 
         #endregion

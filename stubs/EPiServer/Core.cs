@@ -123,14 +123,6 @@ namespace EPiServer.Core
         }
     }
 
-    public class PageReference : ContentReference
-    {
-        public PageReference() { }
-        public PageReference(int pageID) : base(pageID) { }
-        public PageReference(int pageID, int workID) : base(pageID, workID) { }
-        public PageReference(ContentReference contentLink) : base(contentLink.ID, contentLink.WorkID, contentLink.ProviderName) { }
-    }
-
     public interface IContentData
     {
         PropertyDataCollection Property { get; }
@@ -168,7 +160,6 @@ namespace EPiServer.Core
     public interface IVersionable
     {
         VersionStatus Status { get; set; }
-        bool IsPendingPublish { get; set; }
         DateTime? StartPublish { get; set; }
         DateTime? StopPublish { get; set; }
     }
@@ -176,10 +167,8 @@ namespace EPiServer.Core
     public interface IChangeTrackable
     {
         DateTime Created { get; set; }
-        DateTime Changed { get; set; }
         DateTime Saved { get; set; }
         string CreatedBy { get; set; }
-        string ChangedBy { get; set; }
     }
 
     public interface IReadOnly
@@ -281,36 +270,11 @@ namespace EPiServer.Core
         public virtual IEnumerable<CultureInfo> ExistingLanguages { get; set; } = new CultureInfo[0];
         public virtual CultureInfo MasterLanguage { get; set; }
         public virtual VersionStatus Status { get; set; }
-        public virtual bool IsPendingPublish { get; set; }
         public virtual DateTime? StartPublish { get; set; }
         public virtual DateTime? StopPublish { get; set; }
         public virtual DateTime Created { get; set; }
-        public virtual DateTime Changed { get; set; }
         public virtual DateTime Saved { get; set; }
         public virtual string CreatedBy { get; set; }
-        public virtual string ChangedBy { get; set; }
-
-        public PageReference PageLink
-        {
-            get { return new PageReference(ContentLink); }
-            set { ContentLink = value; }
-        }
-
-        public string PageName
-        {
-            get { return Name; }
-            set { Name = value; }
-        }
-
-        public string LanguageBranch
-        {
-            get { return Language?.Name; }
-        }
-
-        public string LanguageID
-        {
-            get { return Language?.Name; }
-        }
 
         public virtual string URLSegment { get; set; }
 
@@ -336,14 +300,11 @@ namespace EPiServer.Core
         public virtual IEnumerable<CultureInfo> ExistingLanguages { get; set; } = new CultureInfo[0];
         public virtual CultureInfo MasterLanguage { get; set; }
         public virtual VersionStatus Status { get; set; }
-        public virtual bool IsPendingPublish { get; set; }
         public virtual DateTime? StartPublish { get; set; }
         public virtual DateTime? StopPublish { get; set; }
         public virtual DateTime Created { get; set; }
-        public virtual DateTime Changed { get; set; }
         public virtual DateTime Saved { get; set; }
         public virtual string CreatedBy { get; set; }
-        public virtual string ChangedBy { get; set; }
     }
 
     /// <summary>Content that has no language versions.</summary>
@@ -356,10 +317,8 @@ namespace EPiServer.Core
         public virtual int ContentTypeID { get; set; }
         public virtual bool IsDeleted { get; set; }
         public virtual DateTime Created { get; set; }
-        public virtual DateTime Changed { get; set; }
         public virtual DateTime Saved { get; set; }
         public virtual string CreatedBy { get; set; }
-        public virtual string ChangedBy { get; set; }
     }
 
     public class ContentFolder : BasicContent
@@ -390,7 +349,6 @@ namespace EPiServer.Core
 
         public IList<ContentAreaItem> Items { get; private set; }
         public int Count => Items.Count;
-        public bool IsEmpty => Items.Count == 0;
 
         public virtual ContentArea CreateWritableClone()
         {
@@ -496,35 +454,18 @@ namespace EPiServer.Core
     /// <summary>Makes language selectors; the add-on asks for it from the service locator.</summary>
     public class LanguageSelectorFactory
     {
-        public virtual ILanguageSelector Fallback(string languageBranch, bool fallbackToMaster)
-        {
-            return new LanguageSelector(languageBranch);
-        }
-
-        public virtual ILanguageSelector MasterLanguage()
-        {
-            return LanguageSelector.MasterLanguage();
-        }
-
-        public virtual ILanguageSelector AutoDetect(bool enableMasterLanguageFallback = false)
-        {
-            return LanguageSelector.AutoDetect(enableMasterLanguageFallback);
-        }
     }
 
     /// <summary>A saved version of a content item in one language.</summary>
     public class ContentVersion
     {
-        public ContentVersion(ContentReference contentLink, string name, VersionStatus status, DateTime saved, string savedBy,
-            string statusChangedBy, int delayPublishUntil, string languageBranch, bool isMasterLanguageBranch, bool isCommonDraft)
+        public ContentVersion(ContentReference contentLink, string name, VersionStatus status, DateTime saved, string languageBranch, bool isCommonDraft)
         {
             ContentLink = contentLink;
             Name = name;
             Status = status;
             Saved = saved;
-            SavedBy = savedBy;
             LanguageBranch = languageBranch;
-            IsMasterLanguageBranch = isMasterLanguageBranch;
             IsCommonDraft = isCommonDraft;
         }
 
@@ -532,9 +473,7 @@ namespace EPiServer.Core
         public string Name { get; }
         public VersionStatus Status { get; }
         public DateTime Saved { get; }
-        public string SavedBy { get; }
         public string LanguageBranch { get; }
-        public bool IsMasterLanguageBranch { get; }
         public bool IsCommonDraft { get; }
     }
 

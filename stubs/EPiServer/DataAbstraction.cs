@@ -13,7 +13,6 @@ namespace EPiServer.DataAbstraction
         public int ID { get; set; }
         public string Name { get; set; }
         public Guid GUID { get; set; }
-        public Type ModelType { get; set; }
     }
 
     public class LanguageBranch
@@ -39,8 +38,6 @@ namespace EPiServer.DataAbstraction
     public interface ILanguageBranchRepository
     {
         IList<LanguageBranch> ListEnabled();
-        IList<LanguageBranch> ListAll();
-        LanguageBranch Load(string languageID);
         void Save(LanguageBranch languageBranch);
     }
 
@@ -51,16 +48,6 @@ namespace EPiServer.DataAbstraction
         public IList<LanguageBranch> ListEnabled()
         {
             return _branches.Where(b => b.Enabled).ToList();
-        }
-
-        public IList<LanguageBranch> ListAll()
-        {
-            return _branches.ToList();
-        }
-
-        public LanguageBranch Load(string languageID)
-        {
-            return _branches.FirstOrDefault(b => string.Equals(b.LanguageID, languageID, StringComparison.OrdinalIgnoreCase));
         }
 
         public void Save(LanguageBranch languageBranch)
@@ -125,7 +112,6 @@ namespace EPiServer.DataAbstraction
     public interface IScheduledJobRepository
     {
         IEnumerable<ScheduledJob> List();
-        ScheduledJob Get(Guid id);
         ScheduledJob Get(string methodName, string typeName, string assemblyName);
         void Save(ScheduledJob job);
         void Delete(Guid id);
@@ -139,11 +125,6 @@ namespace EPiServer.DataAbstraction
         {
             lock (_jobs)
                 return _jobs.ToList();
-        }
-
-        public virtual ScheduledJob Get(Guid id)
-        {
-            return List().FirstOrDefault(j => j.ID == id);
         }
 
         public virtual ScheduledJob Get(string methodName, string typeName, string assemblyName)

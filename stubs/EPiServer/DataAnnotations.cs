@@ -12,7 +12,6 @@ namespace EPiServer.DataAnnotations
         public string Description { get; set; }
         public string GroupName { get; set; }
         public int Order { get; set; }
-        public bool AvailableInEditMode { get; set; } = true;
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -26,14 +25,6 @@ namespace EPiServer.DataAnnotations
     [AttributeUsage(AttributeTargets.Property)]
     public class CultureSpecificAttribute : Attribute
     {
-        public CultureSpecificAttribute() : this(true) { }
-
-        public CultureSpecificAttribute(bool isCultureSpecific)
-        {
-            IsCultureSpecific = isCultureSpecific;
-        }
-
-        public bool IsCultureSpecific { get; }
     }
 
     /// <summary>A CLR property of a content type that is not a content property.</summary>

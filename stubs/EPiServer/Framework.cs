@@ -86,7 +86,6 @@ namespace EPiServer.Framework.Blobs
 
         public Uri ID { get; }
         public abstract Stream OpenRead();
-        public abstract Stream OpenWrite();
 
         public byte[] ReadAllBytes()
         {
@@ -101,19 +100,13 @@ namespace EPiServer.Framework.Blobs
 
     public interface IBlobFactory
     {
-        Blob CreateBlob(Uri container, string extension);
         Blob GetBlob(Uri id);
     }
 
-    /// <summary>Blobs held in memory; a blob's bytes are those last written to it.</summary>
+    /// <summary>Blobs held in memory.</summary>
     public class MemoryBlobFactory : IBlobFactory
     {
         private readonly Dictionary<Uri, byte[]> _data = new Dictionary<Uri, byte[]>();
-
-        public Blob CreateBlob(Uri container, string extension)
-        {
-            return new MemoryBlob(this, new Uri(container, Guid.NewGuid().ToString("N") + extension));
-        }
 
         public Blob GetBlob(Uri id)
         {
@@ -133,28 +126,6 @@ namespace EPiServer.Framework.Blobs
             {
                 lock (_factory._data)
                     return new MemoryStream(_factory._data.TryGetValue(ID, out var bytes) ? bytes : throw new FileNotFoundException(ID.ToString()), false);
-            }
-
-            public override Stream OpenWrite()
-            {
-                return new WriteStream(this);
-            }
-
-            private class WriteStream : MemoryStream
-            {
-                private readonly MemoryBlob _blob;
-
-                public WriteStream(MemoryBlob blob)
-                {
-                    _blob = blob;
-                }
-
-                protected override void Dispose(bool disposing)
-                {
-                    lock (_blob._factory._data)
-                        _blob._factory._data[_blob.ID] = ToArray();
-                    base.Dispose(disposing);
-                }
             }
         }
     }

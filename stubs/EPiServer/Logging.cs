@@ -16,7 +16,6 @@ namespace EPiServer.Logging
 
     public interface ILogger
     {
-        bool IsEnabled(Level level);
         void Log(Level level, string message, Exception exception);
     }
 
@@ -25,21 +24,6 @@ namespace EPiServer.Logging
         public static void Log(this ILogger logger, Level level, string message)
         {
             logger.Log(level, message, null);
-        }
-
-        public static void Debug(this ILogger logger, string message)
-        {
-            logger.Log(Level.Debug, message, null);
-        }
-
-        public static void Information(this ILogger logger, string message)
-        {
-            logger.Log(Level.Information, message, null);
-        }
-
-        public static void Warning(this ILogger logger, string message)
-        {
-            logger.Log(Level.Warning, message, null);
         }
 
         public static void Error(this ILogger logger, string message)
@@ -51,26 +35,11 @@ namespace EPiServer.Logging
         {
             logger.Log(Level.Error, message, exception);
         }
-
-        public static void Critical(this ILogger logger, string message)
-        {
-            logger.Log(Level.Critical, message, null);
-        }
-
-        public static void Critical(this ILogger logger, string message, Exception exception)
-        {
-            logger.Log(Level.Critical, message, exception);
-        }
     }
 
     public class LogManager
     {
         public static LogManager Instance { get; } = new LogManager();
-
-        public static ILogger GetLogger(Type type)
-        {
-            return new Log4NetLogger(log4net.LogManager.GetLogger(type));
-        }
 
         public ILogger GetLogger(string name)
         {
@@ -84,19 +53,6 @@ namespace EPiServer.Logging
             public Log4NetLogger(log4net.ILog log)
             {
                 _log = log;
-            }
-
-            public bool IsEnabled(Level level)
-            {
-                switch (level)
-                {
-                    case Level.Trace:
-                    case Level.Debug: return _log.IsDebugEnabled;
-                    case Level.Information: return _log.IsInfoEnabled;
-                    case Level.Warning: return _log.IsWarnEnabled;
-                    case Level.Error: return _log.IsErrorEnabled;
-                    default: return _log.IsFatalEnabled;
-                }
             }
 
             public void Log(Level level, string message, Exception exception)

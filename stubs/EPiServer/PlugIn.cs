@@ -8,7 +8,6 @@ namespace EPiServer.PlugIn
     {
         public string DisplayName { get; set; }
         public string Description { get; set; }
-        public int SortIndex { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -21,7 +21,6 @@ namespace EPiServer.Search
     public class SearchResults
     {
         public Collection<IndexResponseItem> IndexResponseItems { get; } = new Collection<IndexResponseItem>();
-        public int TotalHits { get; set; }
     }
 
     public class SearchHandler
@@ -47,7 +46,7 @@ namespace EPiServer.Search
                         hits.Add(new IndexResponseItem { Id = content.ContentGuid + "|" + culture, Title = content.Name, Culture = culture });
                 }
             }
-            var results = new SearchResults { TotalHits = hits.Count };
+            var results = new SearchResults();
             foreach (var hit in hits.Skip((page - 1) * pageSize).Take(pageSize))
                 results.IndexResponseItems.Add(hit);
             return results;

@@ -11,8 +11,6 @@ namespace EPiServer.ServiceLocation
     {
         object GetInstance(Type serviceType);
         TService GetInstance<TService>();
-        IEnumerable<TService> GetAllInstances<TService>();
-        bool TryGetExistingInstance(Type serviceType, out object instance);
     }
 
     public static class ServiceLocator
@@ -72,11 +70,6 @@ namespace EPiServer.ServiceLocation
             return (TService)GetInstance(typeof(TService));
         }
 
-        public IEnumerable<TService> GetAllInstances<TService>()
-        {
-            return TryGetExistingInstance(typeof(TService), out var instance) ? new[] { (TService)instance } : new TService[0];
-        }
-
         public bool TryGetExistingInstance(Type serviceType, out object instance)
         {
             lock (_instances)
@@ -110,11 +103,6 @@ namespace EPiServer.ServiceLocation
         public ServiceLocationHelper(IServiceLocator locator)
         {
             _locator = locator;
-        }
-
-        public IContentLoader ContentLoader()
-        {
-            return _locator.GetInstance<IContentLoader>();
         }
 
         public IContentRepository ContentRepository()

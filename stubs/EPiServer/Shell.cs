@@ -13,17 +13,10 @@ namespace EPiServer.Shell
 {
     public abstract class UIDescriptor
     {
-        protected UIDescriptor(Type forType)
-        {
-            ForType = forType;
-        }
-
-        public Type ForType { get; }
     }
 
     public class UIDescriptor<T> : UIDescriptor
     {
-        public UIDescriptor() : base(typeof(T)) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -133,10 +126,6 @@ namespace EPiServer.Shell.ObjectEditing.EditorDescriptors
     public class EditorDescriptor
     {
         public string ClientEditingClass { get; set; }
-
-        public virtual void ModifyMetadata(ExtendedMetadata metadata, IEnumerable<Attribute> attributes)
-        {
-        }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -211,12 +200,7 @@ namespace EPiServer.Cms.Shell.UI.Rest.ContentQuery
     {
         protected ContentQueryBase(IContentRepository contentRepository, IContentQueryHelper queryHelper)
         {
-            ContentRepository = contentRepository;
-            QueryHelper = queryHelper;
         }
-
-        protected IContentRepository ContentRepository { get; }
-        protected IContentQueryHelper QueryHelper { get; }
 
         public abstract string Name { get; }
 

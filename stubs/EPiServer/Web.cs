@@ -49,8 +49,6 @@ namespace EPiServer.Web
     public static class UIHint
     {
         public const string MediaFile = "mediafile";
-        public const string Image = "image";
-        public const string Textarea = "textarea";
     }
 
     /// <summary>The host's own initialization module, that add-on modules depend on.</summary>
