@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using com.garnonex.model.Event;
+using com.garnonex.provider;
+using com.garnonex.queue.service;
+using com.garnonex.service.Event;
 using EPiServer;
 using EPiServer.Core;
 using EPiServer.DataAccess;
@@ -43,6 +48,21 @@ namespace Backend.Tests
             foreach (var command in commands)
                 answer = Program.Run(_host, command);
             Assert.Contains(expected, answer);
+        }
+
+        public class HeartBeats : ProviderReceiver
+        {
+            public List<HeartBeat> Received = new List<HeartBeat>();
+            public void receiveEvent(HeartBeat ev) { Received.Add(ev); }
+        }
+
+        [Fact]
+        public void HeartbeatJobTellsTheProviderTheAddOnsVersion()
+        {
+            Program.Run(_host, "job TranslationHeartbeatJob");
+            var provider = new HeartBeats();
+            new ProviderEventListener(new SourceAccountProvider(_host.ProviderAccount), new QueueSubscriberService(), provider).checkMessages(10);
+            Assert.EndsWith("." + typeof(Workspace).Assembly.GetName().Version, Assert.Single(provider.Received).getSignature());
         }
 
         [Fact]
