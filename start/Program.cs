@@ -30,8 +30,8 @@ namespace Start
     ///   job NAME                                         run a [ScheduledPlugIn] job's Execute
     ///   platform                                         let the queue provider answer
     ///   select TYPE PROPERTY                             list the choices of a property's selection factory
-    ///   query NAME                                       run the content query of that name (as the edit-mode
-    ///                                                    UI does) and print the content it returns
+    ///   query NAME [ID]                                  run the content query of that name for content ID (as
+    ///                                                    the edit-mode UI does) and print the content it returns
     /// State lives for the run; bucket folders lie under ./.data, queue folders under ./queues.
     /// </summary>
     public static class Program
@@ -100,7 +100,8 @@ namespace Start
                     var query = host.Container.GetInstance<IContentQuery>();
                     if (query.Name != words[1])
                         throw new ArgumentException("no content query " + words[1]);
-                    return string.Join(Environment.NewLine, query.ExecuteQuery(new ContentQueryParameters()).Select(c => c.ContentLink + " " + c.Name));
+                    var parameters = new ContentQueryParameters { ReferenceId = words.Length > 2 ? new ContentReference(words[2]) : ContentReference.EmptyReference };
+                    return string.Join(Environment.NewLine, query.ExecuteQuery(parameters).Select(c => c.ContentLink + " " + c.Name));
                 case "platform":
                     host.AnswerFromPlatform();
                     return "answered";

@@ -165,8 +165,10 @@ namespace EPiServer.Shell.ViewComposition
 
 namespace EPiServer.Shell.ContentQuery
 {
+    /// <summary>What the edit-mode UI passes a content query: the content it is run for.</summary>
     public class ContentQueryParameters
     {
+        public ContentReference ReferenceId { get; set; }
     }
 
     public interface IContentQuery

@@ -41,7 +41,7 @@ namespace Backend.Tests
         [InlineData("\"Name\": \"Start\"", "store translationprojecttreestore get -1;8")]
         [InlineData("\"Name\": \"For All Sites\"", "store translationprojectblocktreestore get -1;8")]
         [InlineData("\"Type\": \"Block\"", "store translationprojectstore post 8", "store translationprojectasseterrorlogsliststore get 0 10 Created desc {}")]
-        [InlineData("8_8 Docs|___|0|___|0|___|False|___|na", "query WorkspaceQuery")]
+        [InlineData("8_8 Docs|___|0|___|0|___|False|___|na", "query WorkspaceQuery 5")]
         public void StoreAnswersFromSavedContent(string expected, params string[] commands)
         {
             string answer = null;
