@@ -120,9 +120,13 @@ namespace Garveno.Translate
 
             DoProjectSend(contentRepository, workspace);
 
-            // Projects resubmitted from the project store (Sending) go out through the content API.
-            ServiceHelper.SetApiSetting(ConnectorHelper.GetApiAccessSetting(workspace).GetAwaiter().GetResult());
-            ServiceHelper.StartProjectSend().GetAwaiter().GetResult();
+            // Projects resubmitted from the project store (Sending) go out through the content API;
+            // the API is only signed in to when one waits.
+            if (contentRepository.GetChildren<TranslationProject>(workspace.ContentLink).Any(p => p.Status == TranslationProjectStatusEnum.Sending))
+            {
+                ServiceHelper.SetApiSetting(ConnectorHelper.GetApiAccessSetting(workspace).GetAwaiter().GetResult());
+                ServiceHelper.StartProjectSend().GetAwaiter().GetResult();
+            }
 
             return "Cycle has been run";
         }
