@@ -244,8 +244,9 @@ namespace TranslationPlatform
             foreach (var request in requests)
             {
                 request["StatusCode"] = "AWARDED";
-                request["TargetFmsFileId"] = NewId();
-                _files[request["TargetFmsFileId"].ToString()] = Translate(_files[request["FmsFileId"].ToString()], Text(request, "TargetNativeLanguageCode"));
+                var translation = NewId();
+                _files[translation] = Translate(_files[request["FmsFileId"].ToString()], Text(request, "TargetNativeLanguageCode"));
+                request["TargetFmsFileId"] = translation;
             }
             job["StatusCode"] = "IN_PROGRESS";
             _updates.Add(new JObject
