@@ -111,9 +111,10 @@ namespace com.garnonex.model
                     else
                     {
                         // With no file yet, writes a fresh instance holding one placeholder pair.
-                        // That instance is built with checkPath false and PATH "./", so it saves
-                        // under the working directory, not this instance's root folder.
+                        // That instance is built with checkPath false and its PATH set to this
+                        // instance's root folder, so it saves where later loads look.
                         ConnectionContext objectToSave2 = new ConnectionContext();
+                        objectToSave2.setConnectionContextPath(rootFolder);
                         SortedList<String, String> np = new SortedList<String, String>();
                         np.Add("mock-key1", "mock-value1");
                         objectToSave2.setConnectionParms(np);
