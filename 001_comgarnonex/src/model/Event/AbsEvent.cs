@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml;
@@ -164,7 +165,7 @@ namespace com.garnonex.model.Event
             // The search covers the whole document, not just the root. The tag must occur exactly
             // once. With zero or several matches, nothing is parsed and the event keeps its
             // constructor defaults: a generated id, the current time and null account ids.
-            XmlNodeList roots = xmldoc.GetElementsByTagName(getJavaTagName());
+            XmlNodeList roots = xmldoc.GetElementsByTagName(root.Name);
             
             if (roots.Count == 1)
             {
@@ -212,12 +213,15 @@ namespace com.garnonex.model.Event
             StringBuilder retval = new StringBuilder(str.Length * 2);
             for(int i = 0; i < str.Length; i++) {
                 char ch = str[i];
-                // Any UTF-16 code unit above 0x7F becomes a decimal character reference. For
+                // Any character above 0x7F becomes a decimal character reference, a surrogate
+                // pair giving a single reference. For
                 // example, 'é' (233) is written as "&#233;", and '€' (8364) as "&#8364;". ASCII
                 // passes through unchanged, including the markup itself.
                 if (ch > 0x7f)
                 {
                     int chi = (int) ch;
+                    if (char.IsHighSurrogate(ch) && i + 1 < str.Length && char.IsLowSurrogate(str[i + 1]))
+                        chi = char.ConvertToUtf32(ch, str[++i]);
                     retval.Append("&#");
                     retval.Append(chi.ToString());
                     retval.Append(';');
@@ -342,7 +346,7 @@ namespace com.garnonex.model.Event
              * Append common EventQueue elements
              */
             appendElement(doc, root, "eventId", this.getEventId());
-            // createDate is written in the "yyyy-MM-dd HH:mm:ss.fff GMT+hh:00" form produced by
+            // createDate is written in the "yyyy-MM-dd HH:mm:ss.fff GMT+hh:mm" form produced by
             // xmlJavaDateTime, which dateTimeFromJavaXml reads back.
             appendElement(doc, root, "createDate", AbsEvent.xmlJavaDateTime(this.getCreateDate()));
             // Null or empty account ids are skipped by appendElement, so the element is absent
@@ -394,10 +398,10 @@ namespace com.garnonex.model.Event
 
         public static string removeControlChars(string passString)
         {
-            // Character codes 0 through 14 become spaces, which includes tab (9), line feed (10)
-            // and carriage return (13). So "a\r\nb" is written as "a  b". Codes 15 and above are
+            // Character codes 0 through 31 become spaces, which includes tab (9), line feed (10)
+            // and carriage return (13). So "a\r\nb" is written as "a  b". Codes 32 and above are
             // left as they are. The argument must not be null.
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < 32; i++)
             {
                 passString = passString.Replace(((char)i), ' ');
             }
@@ -436,10 +440,11 @@ namespace com.garnonex.model.Event
         {
             // The date is formatted exactly as given, with no conversion to UTC, and only the zone
             // label is added.
-            string relFormat = dt.ToString("yyyy-MM-dd HH:mm:ss.fff");
-            // The offset comes from this machine's current zone at call time, not from dt. Only
-            // whole hours count: a +05:30 zone gives 5 and the label "GMT+05:00".
-            int hours = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours;
+            string relFormat = dt.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+            // The offset comes from this machine's zone as it applies to dt. Minutes are kept:
+            // a +05:30 zone gives the label "GMT+05:30".
+            TimeSpan offset = System.TimeZone.CurrentTimeZone.GetUtcOffset(dt);
+            int hours = offset.Hours;
             string TimeZone = "GMT";
             // An offset of 0, or any value not listed, leaves the plain label "GMT". For example,
             // an offset of -5 yields "2012-03-04 13:05:09.120 GMT-05:00".
@@ -524,6 +529,8 @@ namespace com.garnonex.model.Event
                     TimeZone = "GMT+14:00";
                     break;
             }
+            if (offset.Minutes != 0 && TimeZone.EndsWith(":00"))
+                TimeZone = TimeZone.Substring(0, TimeZone.Length - 2) + Math.Abs(offset.Minutes).ToString("00");
             // A single space separates the time from the zone label. dateTimeFromJavaXml depends
             // on that space when it matches suffixes.
             return relFormat + " " + TimeZone;
@@ -841,10 +848,10 @@ namespace com.garnonex.model.Event
                 else if (dt.EndsWith(" PWST"))
                     dt = dt.Replace(" PWST", "+09:00");
                 else if (dt.EndsWith(" CST"))
-                    dt = dt.Replace(" CST", "+09:00");
+                    dt = dt.Replace(" CST", "-06:00");
 
                 else if (dt.EndsWith(" EST"))
-                    dt = dt.Replace(" EST", "+10:00");
+                    dt = dt.Replace(" EST", "-05:00");
                 else if (dt.EndsWith(" DDUST"))
                     dt = dt.Replace(" DDUST", "+10:00");
                 else if (dt.EndsWith(" SAKST"))
@@ -917,7 +924,7 @@ namespace com.garnonex.model.Event
                     dt = dt.Replace(" LINST", "+14:00");
 
                 else if (dt.LastIndexOf(" ") > 0)
-                    dt = dt.Substring(0, dt.LastIndexOf(" ") - 1);
+                    dt = dt.Substring(0, dt.LastIndexOf(" "));
 
 
             // Every parse failure is caught here, so this method never throws for malformed text.
