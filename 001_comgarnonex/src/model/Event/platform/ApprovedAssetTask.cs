@@ -98,7 +98,7 @@ namespace com.garnonex.model.Event.platform {
 		}
 
 		/// <summary>
-		/// Hand-built XML with no escaping. A null assetTaskId is written as an empty element, and
+		/// Hand-built XML; reviewNote and fileExt are escaped. A null assetTaskId is written as an empty element, and
 		/// null optional fields are left out.
 		/// </summary>
 		public static string RanderToXML(ApprovedAssetTask eventObject) {
@@ -107,7 +107,7 @@ namespace com.garnonex.model.Event.platform {
 			strbuf.Append("  <assetTaskId>" + eventObject.getAssetTaskId() + "</assetTaskId>\n");
 		
 			if(eventObject.getReviewNote()!=null) {
-				strbuf.Append("  <reviewNote>" + eventObject.getReviewNote() + "</reviewNote>\n");
+				strbuf.Append("  <reviewNote>" + System.Security.SecurityElement.Escape(eventObject.getReviewNote()) + "</reviewNote>\n");
 			}
 			if(eventObject.isWithContent()) {
 				strbuf.Append("  <withContent>true</withContent>\n");
@@ -115,7 +115,7 @@ namespace com.garnonex.model.Event.platform {
 				strbuf.Append("  <withContent>false</withContent>\n");
 			}
 			if(eventObject.getFileExt()!=null) {
-				strbuf.Append("  <fileExt>" + eventObject.getFileExt() + "</fileExt>\n");
+				strbuf.Append("  <fileExt>" + System.Security.SecurityElement.Escape(eventObject.getFileExt()) + "</fileExt>\n");
 			}
 			strbuf.Append("  <eventId>" + eventObject.getEventId() + "</eventId>\n");
 			strbuf.Append("  <createDate>" + xmlJavaDateTime(eventObject.getCreateDate()) + "</createDate>\n");
