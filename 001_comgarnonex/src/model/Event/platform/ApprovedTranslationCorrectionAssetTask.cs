@@ -95,16 +95,16 @@ namespace com.garnonex.model.Event.platform {
 		}
 
 		/// <summary>
-		/// Hand-built XML with no escaping. Optional strings are left out when they are null, and
+		/// Hand-built XML; the task's own string fields are escaped. Optional strings are left out when they are null, and
 		/// assetTaskId, withContent, eventId and createDate are always present.
 		/// </summary>
 		public static string RanderToXML(ApprovedTranslationCorrectionAssetTask eventObject) {
 			StringBuilder strbuf = new StringBuilder();
 			strbuf.Append("<com.garnonex.model.event.platform.ApprovedTranslationCorrectionAssetTask>\n");
-			strbuf.Append("  <assetTaskId>" + eventObject.getAssetTaskId() + "</assetTaskId>\n");
+			strbuf.Append("  <assetTaskId>" + System.Security.SecurityElement.Escape(eventObject.getAssetTaskId()) + "</assetTaskId>\n");
 		
 			if(eventObject.getReviewNote()!=null) {
-				strbuf.Append("  <reviewNote>" + eventObject.getReviewNote() + "</reviewNote>\n");
+				strbuf.Append("  <reviewNote>" + System.Security.SecurityElement.Escape(eventObject.getReviewNote()) + "</reviewNote>\n");
 			}
 			if(eventObject.isWithContent()) {
 				strbuf.Append("  <withContent>true</withContent>\n");
@@ -112,7 +112,7 @@ namespace com.garnonex.model.Event.platform {
 				strbuf.Append("  <withContent>false</withContent>\n");
 			}
 			if(eventObject.getFileExt()!=null) {
-				strbuf.Append("  <fileExt>" + eventObject.getFileExt() + "</fileExt>\n");
+				strbuf.Append("  <fileExt>" + System.Security.SecurityElement.Escape(eventObject.getFileExt()) + "</fileExt>\n");
 			}
 			strbuf.Append("  <eventId>" + eventObject.getEventId() + "</eventId>\n");
 			strbuf.Append("  <createDate>" + xmlJavaDateTime(eventObject.getCreateDate()) + "</createDate>\n");
