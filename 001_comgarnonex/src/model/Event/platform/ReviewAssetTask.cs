@@ -1,6 +1,7 @@
 using System.Xml;
 using System.Xml.Serialization;
 using System.Text;
+using System.Security;
 using System;
 
 namespace com.garnonex.model.Event.platform {
@@ -116,35 +117,35 @@ namespace com.garnonex.model.Event.platform {
 		}
 
 		/// <summary>
-		/// Hand-built XML with no escaping. assetId is always written, even when null, while the
+		/// Hand-built XML with escaped field values. assetId is always written, even when null, while the
 		/// other asset fields are left out when null. The order here differs from appendElements
 		/// only in that the base fields come last.
 		/// </summary>
 		public static string RanderToXML(ReviewAssetTask eventObject) {
 			StringBuilder strbuf = new StringBuilder();
 			strbuf.Append("<com.garnonex.model.event.platform.ReviewAssetTask>\n");
-			strbuf.Append("  <assetId>" + eventObject.getAssetId() + "</assetId>\n");
+			strbuf.Append("  <assetId>" + SecurityElement.Escape(eventObject.getAssetId()) + "</assetId>\n");
 		
 			if(eventObject.getAssetNativeId()!=null) {
-				strbuf.Append("  <assetNativeId>" + eventObject.getAssetNativeId() + "</assetNativeId>\n");
+				strbuf.Append("  <assetNativeId>" + SecurityElement.Escape(eventObject.getAssetNativeId()) + "</assetNativeId>\n");
 			}
 			if(eventObject.getAssetTaskId()!=null) {
-				strbuf.Append("  <assetTaskId>" + eventObject.getAssetTaskId() + "</assetTaskId>\n");
+				strbuf.Append("  <assetTaskId>" + SecurityElement.Escape(eventObject.getAssetTaskId()) + "</assetTaskId>\n");
 			}
 			if(eventObject.getTargetLanguageCode()!=null) {
-				strbuf.Append("  <targetLanguageCode>" + eventObject.getTargetLanguageCode() + "</targetLanguageCode>\n");
+				strbuf.Append("  <targetLanguageCode>" + SecurityElement.Escape(eventObject.getTargetLanguageCode()) + "</targetLanguageCode>\n");
 			}
 			if(eventObject.getFileExt()!=null) {
-				strbuf.Append("  <fileExt>" + eventObject.getFileExt() + "</fileExt>\n");
+				strbuf.Append("  <fileExt>" + SecurityElement.Escape(eventObject.getFileExt()) + "</fileExt>\n");
 			}
 			strbuf.Append("  <eventId>" + eventObject.getEventId() + "</eventId>\n");
 			strbuf.Append("  <createDate>" + xmlJavaDateTime(eventObject.getCreateDate()) + "</createDate>\n");
 		
 			if(eventObject.getSourceAccountId()!=null) {
-				strbuf.Append("  <sourceAccountId>" + eventObject.getSourceAccountId() + "</sourceAccountId>\n");
+				strbuf.Append("  <sourceAccountId>" + SecurityElement.Escape(eventObject.getSourceAccountId()) + "</sourceAccountId>\n");
 			}
 			if(eventObject.getTargetAccountId()!=null) {
-				strbuf.Append("  <targetAccountId>" + eventObject.getTargetAccountId() + "</targetAccountId>\n");
+				strbuf.Append("  <targetAccountId>" + SecurityElement.Escape(eventObject.getTargetAccountId()) + "</targetAccountId>\n");
 			}
 			strbuf.Append("</com.garnonex.model.event.platform.ReviewAssetTask>");
 			return strbuf.ToString();
