@@ -46,15 +46,15 @@ public class StartAssetTask : StartAssetTaskBase
 		stringBuilder.Append("  <contentType>" + eventObject.getContentType().ToString() + "</contentType>\n");
 		if (eventObject.getName() != null)
 		{
-			stringBuilder.Append("  <name>" + eventObject.getName() + "</name>\n");
+			stringBuilder.Append("  <name>" + System.Security.SecurityElement.Escape(eventObject.getName()) + "</name>\n");
 		}
 		if (eventObject.getTags() != null)
 		{
-			stringBuilder.Append("  <tags>" + eventObject.getTags() + "</tags>\n");
+			stringBuilder.Append("  <tags>" + System.Security.SecurityElement.Escape(eventObject.getTags()) + "</tags>\n");
 		}
 		if (eventObject.getDescription() != null)
 		{
-			stringBuilder.Append("  <description>" + eventObject.getDescription() + "</description>\n");
+			stringBuilder.Append("  <description>" + System.Security.SecurityElement.Escape(eventObject.getDescription()) + "</description>\n");
 		}
 		if (eventObject.getSourceLanguageCode() != null)
 		{
