@@ -102,7 +102,7 @@ namespace com.garnonex.model.Event.producer
 			buffer.Append("  <assetTaskId>" + eventObject.getAssetTaskId() + "</assetTaskId>\n");
 			if(eventObject.getReviewNote() != null)
 			{
-				buffer.Append("  <reviewNote>" + eventObject.getReviewNote() + "</reviewNote>\n");
+				buffer.Append("  <reviewNote>" + System.Security.SecurityElement.Escape(eventObject.getReviewNote()) + "</reviewNote>\n");
 			}
 			// Written as lowercase "true"/"false" to match the Java boolean form.
 			if(eventObject.isWithContent())
