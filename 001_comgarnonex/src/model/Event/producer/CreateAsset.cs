@@ -390,15 +390,15 @@ namespace com.garnonex.model.Event.producer
 			buffer.Append("  <contentType>" + eventObject.getContentType().ToString() + "</contentType>\n");
 			if(eventObject.getName() != null)
 			{
-				buffer.Append("  <name>" + eventObject.getName() + "</name>\n");
+				buffer.Append("  <name>" + System.Security.SecurityElement.Escape(eventObject.getName()) + "</name>\n");
 			}
 			if(eventObject.getTags() != null)
 			{
-				buffer.Append("  <tags>" + eventObject.getTags() + "</tags>\n");
+				buffer.Append("  <tags>" + System.Security.SecurityElement.Escape(eventObject.getTags()) + "</tags>\n");
 			}
 			if(eventObject.getDescription() != null)
 			{
-				buffer.Append("  <description>" + eventObject.getDescription() + "</description>\n");
+				buffer.Append("  <description>" + System.Security.SecurityElement.Escape(eventObject.getDescription()) + "</description>\n");
 			}
 			if(eventObject.getSourceLanguageCode() != null)
 			{
