@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Xml;
 
@@ -222,38 +223,38 @@ namespace com.garnonex.model.Event.producer
 			buffer.Append("<com.garnonex.model.event.producer.CreateUpdateTMAsset>\n");
 			if(eventObject.getAssetId() != null)
 			{
-				buffer.Append("  <assetId>" + eventObject.getAssetId() + "</assetId>\n");
+				buffer.Append("  <assetId>" + SecurityElement.Escape(eventObject.getAssetId()) + "</assetId>\n");
 			}
 			if(eventObject.getRelatedAssetTaskId() != null)
 			{
-				buffer.Append("  <relatedAssetTaskId>" + eventObject.getRelatedAssetTaskId() + "</relatedAssetTaskId>\n");
+				buffer.Append("  <relatedAssetTaskId>" + SecurityElement.Escape(eventObject.getRelatedAssetTaskId()) + "</relatedAssetTaskId>\n");
 			}
 			buffer.Append("  <fileType>" + eventObject.getFileType().ToString() + "</fileType>\n");
 			if(eventObject.getFileExt() != null)
 			{
-				buffer.Append("  <fileExt>" + eventObject.getFileExt() + "</fileExt>\n");
+				buffer.Append("  <fileExt>" + SecurityElement.Escape(eventObject.getFileExt()) + "</fileExt>\n");
 			}
 			// Always written even when null, giving an empty description element; the other
 			// optional fields are left out when null.
-			buffer.Append("  <description>" + eventObject.getDescription() + "</description>\n");
+			buffer.Append("  <description>" + SecurityElement.Escape(eventObject.getDescription()) + "</description>\n");
 			if(eventObject.getSourceLanguageCode() != null)
 			{
-				buffer.Append("  <sourceLanguageCode>" + eventObject.getSourceLanguageCode() + "</sourceLanguageCode>\n");
+				buffer.Append("  <sourceLanguageCode>" + SecurityElement.Escape(eventObject.getSourceLanguageCode()) + "</sourceLanguageCode>\n");
 			}
 			if(eventObject.getTargetLanguageCode() != null)
 			{
-				buffer.Append("  <targetLanguageCode>" + eventObject.getTargetLanguageCode() + "</targetLanguageCode>\n");
+				buffer.Append("  <targetLanguageCode>" + SecurityElement.Escape(eventObject.getTargetLanguageCode()) + "</targetLanguageCode>\n");
 			}
 			// AbsEvent
-			buffer.Append("  <eventId>" + eventObject.getEventId() + "</eventId>\n");
+			buffer.Append("  <eventId>" + SecurityElement.Escape(eventObject.getEventId()) + "</eventId>\n");
 			buffer.Append("  <createDate>" + xmlJavaDateTime(eventObject.getCreateDate()) + "</createDate>\n");
 			if(eventObject.getSourceAccountId() != null)
 			{
-				buffer.Append("  <sourceAccountId>" + eventObject.getSourceAccountId() + "</sourceAccountId>\n");
+				buffer.Append("  <sourceAccountId>" + SecurityElement.Escape(eventObject.getSourceAccountId()) + "</sourceAccountId>\n");
 			}
 			if(eventObject.getTargetAccountId() != null)
 			{
-				buffer.Append("  <targetAccountId>" + eventObject.getTargetAccountId() + "</targetAccountId>\n");
+				buffer.Append("  <targetAccountId>" + SecurityElement.Escape(eventObject.getTargetAccountId()) + "</targetAccountId>\n");
 			}
 
 			buffer.Append("</com.garnonex.model.event.producer.CreateUpdateTMAsset>");
