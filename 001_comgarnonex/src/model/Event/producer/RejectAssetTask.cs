@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Xml;
 namespace com.garnonex.model.Event.producer
@@ -96,17 +97,17 @@ namespace com.garnonex.model.Event.producer
 		}
 
 		/// <summary>
-		/// Builds the XML by hand from plain strings, so values are not escaped. assetTaskId,
+		/// Builds the XML by hand from plain strings, escaping the task's own text values. assetTaskId,
 		/// eventId, withContent and createDate are always written, and the other fields only when
 		/// they are not null.
 		/// </summary>
 		public static string RanderToXML(RejectAssetTask eventObject) {
 			StringBuilder strbuf = new StringBuilder();
 			strbuf.Append("<com.garnonex.model.event.producer.RejectAssetTask>\n");
-			strbuf.Append("  <assetTaskId>" + eventObject.getAssetTaskId() + "</assetTaskId>\n");
+			strbuf.Append("  <assetTaskId>" + SecurityElement.Escape(eventObject.getAssetTaskId()) + "</assetTaskId>\n");
 		
 			if(eventObject.getReviewNote()!=null) {
-				strbuf.Append("  <reviewNote>" + eventObject.getReviewNote() + "</reviewNote>\n");
+				strbuf.Append("  <reviewNote>" + SecurityElement.Escape(eventObject.getReviewNote()) + "</reviewNote>\n");
 			}
 			if(eventObject.isWithContent()) {
 				strbuf.Append("  <withContent>true</withContent>\n");
@@ -114,7 +115,7 @@ namespace com.garnonex.model.Event.producer
 				strbuf.Append("  <withContent>false</withContent>\n");
 			}
 			if(eventObject.getFileExt()!=null) {
-				strbuf.Append("  <fileExt>" + eventObject.getFileExt() + "</fileExt>\n");
+				strbuf.Append("  <fileExt>" + SecurityElement.Escape(eventObject.getFileExt()) + "</fileExt>\n");
 			}
 			strbuf.Append("  <eventId>" + eventObject.getEventId() + "</eventId>\n");
 			strbuf.Append("  <createDate>" + xmlJavaDateTime(eventObject.getCreateDate()) + "</createDate>\n");
