@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Xml;
 namespace com.garnonex.model.Event.producer
@@ -148,31 +149,31 @@ namespace com.garnonex.model.Event.producer
 		}
 
 		/// <summary>
-		/// Hand-built XML with no escaping. projectId, deadline, eventId and createDate are always
+		/// Hand-built XML; the project's own text fields are escaped. projectId, deadline, eventId and createDate are always
 		/// written, so a null projectId becomes an empty element. Optional strings are left out
 		/// when they are null.
 		/// </summary>
 		public static string RanderToXML(SubmitProject eventObject) {
 			StringBuilder strbuf = new StringBuilder();
 			strbuf.Append("<com.garnonex.model.event.producer.SubmitProject>\n");
-			strbuf.Append("  <projectId>" + eventObject.getProjectId() + "</projectId>\n");
+			strbuf.Append("  <projectId>" + SecurityElement.Escape(eventObject.getProjectId()) + "</projectId>\n");
 		
 			if(eventObject.getProjectNativeId()!=null) {
-				strbuf.Append("  <projectNativeId>" + eventObject.getProjectNativeId() + "</projectNativeId>\n");
+				strbuf.Append("  <projectNativeId>" + SecurityElement.Escape(eventObject.getProjectNativeId()) + "</projectNativeId>\n");
 			}
 			if(eventObject.getName()!=null) {
-				strbuf.Append("  <name>" + eventObject.getName() + "</name>\n");
+				strbuf.Append("  <name>" + SecurityElement.Escape(eventObject.getName()) + "</name>\n");
 			}
 			strbuf.Append("  <deadline>" + xmlJavaDateTime(eventObject.getDeadline()) + "</deadline>\n");
 		
 			if(eventObject.getTags()!=null) {
-				strbuf.Append("  <tags>" + eventObject.getTags() + "</tags>\n");
+				strbuf.Append("  <tags>" + SecurityElement.Escape(eventObject.getTags()) + "</tags>\n");
 			}
 			if(eventObject.getDescription()!=null) {
-				strbuf.Append("  <description>" + eventObject.getDescription() + "</description>\n");
+				strbuf.Append("  <description>" + SecurityElement.Escape(eventObject.getDescription()) + "</description>\n");
 			}
 			if(eventObject.getAdditionalServicesRequest()!=null) {
-				strbuf.Append("  <additionalServicesRequest>" + eventObject.getAdditionalServicesRequest() + "</additionalServicesRequest>\n");
+				strbuf.Append("  <additionalServicesRequest>" + SecurityElement.Escape(eventObject.getAdditionalServicesRequest()) + "</additionalServicesRequest>\n");
 			}
 			strbuf.Append("  <eventId>" + eventObject.getEventId() + "</eventId>\n");
 			strbuf.Append("  <createDate>" + xmlJavaDateTime(eventObject.getCreateDate()) + "</createDate>\n");
