@@ -1,3 +1,4 @@
+using System.Security;
 using System.Text;
 using System.Xml;
 
@@ -78,22 +79,22 @@ namespace com.garnonex.model.Event.provider
         public static string RanderToXML(AcceptAssetTask eventObject)
         {
             StringBuilder sb = new StringBuilder();
-            // Values are concatenated without escaping, so a value containing '<' or '&' produces
-            // malformed XML. A null task id gives an empty element.
+            // String values are escaped before they are concatenated. A null task id gives an
+            // empty element.
             sb.Append("<com.garnonex.model.event.provider.AcceptAssetTask>\n");
-            sb.Append("  <assetTaskId>" + eventObject.getAssetTaskId() + "</assetTaskId>\n");
+            sb.Append("  <assetTaskId>" + SecurityElement.Escape(eventObject.getAssetTaskId()) + "</assetTaskId>\n");
             // The native id is left out when null; the other path, appendElements, gets it
             // unconditionally and leaves null handling to appendElement.
             if (eventObject.getAssetTaskNativeId() != null) {
-                    sb.Append("  <assetTaskNativeId>" + eventObject.getAssetTaskNativeId() + "</assetTaskNativeId>\n");
+                    sb.Append("  <assetTaskNativeId>" + SecurityElement.Escape(eventObject.getAssetTaskNativeId()) + "</assetTaskNativeId>\n");
             }
             sb.Append("  <eventId>" + eventObject.getEventId() + "</eventId>\n");
             sb.Append("  <createDate>" + AbsEvent.xmlJavaDateTime(eventObject.getCreateDate()) + "</createDate>\n");
             if (eventObject.getSourceAccountId() != null) {
-                    sb.Append("  <sourceAccountId>" + eventObject.getSourceAccountId() + "</sourceAccountId>\n");
+                    sb.Append("  <sourceAccountId>" + SecurityElement.Escape(eventObject.getSourceAccountId()) + "</sourceAccountId>\n");
             }
             if (eventObject.getTargetAccountId() != null) {
-                    sb.Append("  <targetAccountId>" + eventObject.getTargetAccountId() + "</targetAccountId>\n");
+                    sb.Append("  <targetAccountId>" + SecurityElement.Escape(eventObject.getTargetAccountId()) + "</targetAccountId>\n");
             }
 
             sb.Append("</com.garnonex.model.event.provider.AcceptAssetTask>");
