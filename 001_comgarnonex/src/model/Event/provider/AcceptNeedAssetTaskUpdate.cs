@@ -61,8 +61,8 @@ namespace com.garnonex.model.Event.provider
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("<com.garnonex.model.event.provider.AcceptNeedAssetTaskUpdate>\n");
-            // The id is written unescaped and always present, and it is empty when null.
-            sb.Append("  <assetTaskId>" + eventObject.getAssetTaskId() + "</assetTaskId>\n");
+            // The id is written escaped and always present, and it is empty when null.
+            sb.Append("  <assetTaskId>" + System.Security.SecurityElement.Escape(eventObject.getAssetTaskId()) + "</assetTaskId>\n");
             sb.Append("  <eventId>" + eventObject.getEventId() + "</eventId>\n");
             sb.Append("  <createDate>" + AbsEvent.xmlJavaDateTime(eventObject.getCreateDate()) + "</createDate>\n");
             if (eventObject.getSourceAccountId() != null) {
