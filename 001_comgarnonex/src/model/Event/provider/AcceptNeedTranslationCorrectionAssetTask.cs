@@ -1,3 +1,4 @@
+using System.Security;
 using System.Text;
 using System.Xml;
 
@@ -74,19 +75,19 @@ namespace com.garnonex.model.Event.provider
         public static string RanderToXML(AcceptNeedTranslationCorrectionAssetTask eventObject)
         {
             StringBuilder sb = new StringBuilder();
-            // The hand-built output skips a null native id; values are not XML-escaped.
+            // The hand-built output skips a null native id; values are XML-escaped.
             sb.Append("<com.garnonex.model.event.provider.AcceptNeedTranslationCorrectionAssetTask>\n");
-            sb.Append("  <assetTaskId>" + eventObject.getAssetTaskId() + "</assetTaskId>\n");
+            sb.Append("  <assetTaskId>" + SecurityElement.Escape(eventObject.getAssetTaskId()) + "</assetTaskId>\n");
             if (eventObject.getAssetTaskNativeId() != null) {
-                    sb.Append("  <assetTaskNativeId>" + eventObject.getAssetTaskNativeId() + "</assetTaskNativeId>\n");
+                    sb.Append("  <assetTaskNativeId>" + SecurityElement.Escape(eventObject.getAssetTaskNativeId()) + "</assetTaskNativeId>\n");
             }
-            sb.Append("  <eventId>" + eventObject.getEventId() + "</eventId>\n");
+            sb.Append("  <eventId>" + SecurityElement.Escape(eventObject.getEventId()) + "</eventId>\n");
             sb.Append("  <createDate>" + AbsEvent.xmlJavaDateTime(eventObject.getCreateDate()) + "</createDate>\n");
             if (eventObject.getSourceAccountId() != null) {
-                    sb.Append("  <sourceAccountId>" + eventObject.getSourceAccountId() + "</sourceAccountId>\n");
+                    sb.Append("  <sourceAccountId>" + SecurityElement.Escape(eventObject.getSourceAccountId()) + "</sourceAccountId>\n");
             }
             if (eventObject.getTargetAccountId() != null) {
-                    sb.Append("  <targetAccountId>" + eventObject.getTargetAccountId() + "</targetAccountId>\n");
+                    sb.Append("  <targetAccountId>" + SecurityElement.Escape(eventObject.getTargetAccountId()) + "</targetAccountId>\n");
             }
 
             sb.Append("</com.garnonex.model.event.provider.AcceptNeedTranslationCorrectionAssetTask>");
