@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Xml;
 
@@ -67,17 +68,17 @@ namespace com.garnonex.model.Event.provider
 		}
 
 		/// <summary>
-		/// Builds the Java-style XML by string concatenation, so field values go in unescaped; null
+		/// Builds the Java-style XML by string concatenation; assetTaskId and fileExt are escaped; null
 		/// optional fields are left out, but a null assetTaskId still writes an empty element.
 		/// </summary>
 		public static String RanderToXML(SubmitUpdatedAssetTask eventObject)
 		{
 			StringBuilder buffer = new StringBuilder();
 			buffer.Append("<com.garnonex.model.event.provider.SubmitUpdatedAssetTask>\n");
-			buffer.Append("  <assetTaskId>" + eventObject.getAssetTaskId() + "</assetTaskId>\n");
+			buffer.Append("  <assetTaskId>" + SecurityElement.Escape(eventObject.getAssetTaskId()) + "</assetTaskId>\n");
 			if(eventObject.getFileExt() != null)
 			{
-				buffer.Append("  <fileExt>" + eventObject.getFileExt() + "</fileExt>\n");
+				buffer.Append("  <fileExt>" + SecurityElement.Escape(eventObject.getFileExt()) + "</fileExt>\n");
 			}
 
 			// AbsEvent
