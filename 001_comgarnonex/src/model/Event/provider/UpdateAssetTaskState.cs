@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Xml;
 
@@ -130,16 +131,16 @@ namespace com.garnonex.model.Event.provider
 		{
 			StringBuilder buffer = new StringBuilder();
 			buffer.Append("<com.garnonex.model.event.provider.UpdateAssetTaskState>\n");
-			buffer.Append("  <assetTaskId>" + eventObject.getAssetTaskId() + "</assetTaskId>\n");
+			buffer.Append("  <assetTaskId>" + SecurityElement.Escape(eventObject.getAssetTaskId()) + "</assetTaskId>\n");
 			if(eventObject.getNativeState() != null)
 			{
-				buffer.Append("  <nativeState>" + eventObject.getNativeState() + "</nativeState>\n");
+				buffer.Append("  <nativeState>" + SecurityElement.Escape(eventObject.getNativeState()) + "</nativeState>\n");
 			}
 			buffer.Append("  <translationPercentage>" + eventObject.getTranslationPercentage().ToString() + "</translationPercentage>\n");
 			buffer.Append("  <eta>" + xmlJavaDateTime(eventObject.getEta()) + "</eta>\n");
 			if(eventObject.getNotes() != null)
 			{
-				buffer.Append("  <notes>" + eventObject.getNotes() + "</notes>\n");
+				buffer.Append("  <notes>" + SecurityElement.Escape(eventObject.getNotes()) + "</notes>\n");
 			}
 
 			// AbsEvent
