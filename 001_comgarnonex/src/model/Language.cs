@@ -57,7 +57,7 @@ namespace com.garnonex.model {
         /// This field's text is the code used by every lookup and by getAllLanguages. Changing it
         /// changes what all of them accept.
         /// </summary>
-        public static string Arabic_Tunisia = "ar-TM";
+        public static string Arabic_Tunisia = "ar-TN";
         
         public static string Arabic_UAE = "ar-AE";
         
@@ -183,7 +183,7 @@ namespace com.garnonex.model {
         /// The code text here is the one matched everywhere, and the same text is written out in
         /// getAllLanguages.
         /// </summary>
-        public static string Frisian_Netherlands = "fy-NK";
+        public static string Frisian_Netherlands = "fy-NL";
         
         public static string Fulfulde_Nigeria = "ff-NG";
         
@@ -2435,7 +2435,7 @@ namespace com.garnonex.model {
                     "ar-QA",
                     "ar-SA",
                     "ar-SY",
-                    "ar-TM",
+                    "ar-TN",
                     "ar-AE",
                     "ar-YE",
                     "hy-AM",
@@ -2496,7 +2496,7 @@ namespace com.garnonex.model {
                     "fr-RE",
                     "fr-SN",
                     "fr-CH",
-                    "fy-NK",
+                    "fy-NL",
                     "ff-NG",
                     "mk-MK",
                     "gd-IE",
