@@ -60,7 +60,7 @@ namespace com.garnonex.provider {
             account = null;
             if (File.Exists(path)) {
                 SetPath(path);
-                refresh();
+                Refresh(null);
                 return account!=null;
             }
             return false;
