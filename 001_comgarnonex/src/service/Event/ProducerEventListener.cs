@@ -31,7 +31,9 @@ namespace com.garnonex.service.Event {
                     try {
                         this.handleMessage(message);
                         this.queueSubscriberService.deleteMessage(message);
-                    } catch (Exception) { }
+                    } catch (Exception e) {
+                        Console.Error.WriteLine(e);
+                    }
                     try {
                         System.Threading.Thread.Sleep(5000);
                     } catch (Exception) { }
@@ -48,10 +50,7 @@ namespace com.garnonex.service.Event {
 				if(parInfos.Length == 1 && parInfos[0].ParameterType == ev.GetType()){
 					Object[] parameters = new Object[1];
 					parameters[0] = ev;
-					try {
-						methodInfo.Invoke(receiver, parameters);
-					}catch(Exception){
-					}
+					methodInfo.Invoke(receiver, parameters);
 					break;
 				}
 			}	
