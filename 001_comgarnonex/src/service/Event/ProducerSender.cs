@@ -62,10 +62,10 @@ namespace com.garnonex.service.Event
             // the upload and sends the event on its own.
             if (sourceFilePath != null && sourceFilePath.Trim().Length > 0)
             {
-                // The extension is everything after the last dot in the whole path:
-                // "C:\work\guide.en.docx" gives "docx". With no dot, LastIndexOf returns -1, the
-                // substring starts at 0, and the full path becomes the extension.
-                string fileExt = sourceFilePath.Substring(sourceFilePath.LastIndexOf(".") + 1);
+                // The extension is everything after the last dot in the file name:
+                // "C:\work\guide.en.docx" gives "docx". With no dot in the file name, the
+                // extension is empty.
+                string fileExt = Path.GetExtension(sourceFilePath).TrimStart('.');
                 // Only the paths that upload call this. An approval without a file never
                 // initialises the storage client here.
                 initStorageClient();
