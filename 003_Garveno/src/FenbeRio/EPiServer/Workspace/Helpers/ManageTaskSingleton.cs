@@ -71,11 +71,9 @@ namespace FenbeRio.EPiServer.Workspace.Helpers
         /// <param name="id">The unique identifier.</param>
         public void RemoveRequest(int id)
         {
-            // Removing an unknown ID does nothing. A removed source is disposed, so a reference
-            // obtained earlier from ReturnToken now points at a disposed source, and cancelling
-            // through it throws ObjectDisposedException.
-            _cancellationTokensList.TryRemove(id, out var token);
-            token?.Dispose();
+            // Removing an unknown ID does nothing. A removed source is not disposed here, so a
+            // reference obtained earlier from ReturnToken can still be cancelled without throwing.
+            _cancellationTokensList.TryRemove(id, out _);
         }
     }
 }
