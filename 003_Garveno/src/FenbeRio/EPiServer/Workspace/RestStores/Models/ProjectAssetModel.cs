@@ -381,9 +381,8 @@ namespace FenbeRio.EPiServer.Workspace.RestStores.Models
             get
             {
                 // True for every status except Sent, including New and Error; a project with
-                // IsSending set and a status other than Sent is therefore both cancellable and
-                // removable.
-                return ProjectStatus != (int)ProjectStatusEnum.Sent;
+                // IsSending set gives false, so it is cancellable but not removable.
+                return ProjectStatus != (int)ProjectStatusEnum.Sent && !IsSending;
             }
         }
 
