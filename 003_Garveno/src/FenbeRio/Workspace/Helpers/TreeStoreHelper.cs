@@ -167,6 +167,11 @@ namespace FenbeRio.Workspace.Helpers
         /// </summary>
         public static IEnumerable<string> GetRelatedPages(string[] ids, LanguageSelector languageSelector, IContentRepository contentRepository, List<string> relatedPagesIds)
         {
+            return GetRelatedPages(ids, languageSelector, contentRepository, relatedPagesIds, new HashSet<int>());
+        }
+
+        private static IEnumerable<string> GetRelatedPages(string[] ids, LanguageSelector languageSelector, IContentRepository contentRepository, List<string> relatedPagesIds, HashSet<int> walkedBlocks)
+        {
             List<ContentReference> contentReferences;
 
             contentReferences = ids.Select(id => new ContentReference(id)).ToList();
@@ -188,9 +193,9 @@ namespace FenbeRio.Workspace.Helpers
                                 foreach (var item in contentRepository.GetItems(currentcontentAreaItems, languageSelector))
                                 {
                                     // Recorded pages are skipped, which stops cycles through
-                                    // pages; blocks are not recorded, so a block reached twice is
-                                    // walked twice.
-                                    if (relatedPagesIds.Any(p => p == item.ContentLink.ID.ToString()))
+                                    // pages; other items are recorded in walkedBlocks, so a block
+                                    // is walked only once.
+                                    if (relatedPagesIds.Any(p => p == item.ContentLink.ID.ToString()) || (!(item is PageData) && !walkedBlocks.Add(item.ContentLink.ID)))
                                         continue;
 
                                     if (item is ContentReference || item is ContentArea || item is BlockData || item is PageData)
@@ -203,7 +208,7 @@ namespace FenbeRio.Workspace.Helpers
                                             // cycle back to it hits the skip check.
                                             relatedPagesIds.AddRange(contentReferenceIds);
                                         }
-                                        GetRelatedPages(contentReferenceIds, languageSelector, contentRepository, relatedPagesIds);
+                                        GetRelatedPages(contentReferenceIds, languageSelector, contentRepository, relatedPagesIds, walkedBlocks);
                                     }
                                 }
                             }
