@@ -313,9 +313,10 @@ namespace Garveno.Translate.Extensions
                         localBlocksToBeTranslated.Add(refInData);
                         foreach (var property in c.Property)
                         {
-                            // The nested result is discarded; only the nested call's seen list is
-                            // used further.
-                            GetReferencedContent(c, property.Name, sourceLanguage, localBlocksToBeTranslated);
+                            // Nested references are added to the result and to the seen list.
+                            var nestedRefs = GetReferencedContent(c, property.Name, sourceLanguage, localBlocksToBeTranslated);
+                            localRefsToBeTranslated.AddRange(nestedRefs);
+                            localBlocksToBeTranslated.AddRange(nestedRefs);
                         }
                     }
                 }
