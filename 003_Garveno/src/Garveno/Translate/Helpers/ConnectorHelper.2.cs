@@ -96,9 +96,10 @@ namespace Garveno.Translate.Helpers
                 case "DateTime":
                     result = true;
                     break;
-                // Type.Name never contains generic arguments, so this case cannot match.
-                case "IList<ContentReference>":
-                    result = true;
+                // Type.Name carries only the generic arity, so the arguments are checked here.
+                case "IList`1":
+                    result = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IList<>)
+                             && type.GetGenericArguments()[0] == typeof(ContentReference);
                     break;
             }
 
