@@ -162,6 +162,10 @@ namespace Garveno.Translate.Helpers
                     copyProperty = true;
                     break;
             }
+            if (type == typeof(IList<ContentReference>))
+            {
+                copyProperty = true;
+            }
             return copyProperty;
         }
 
@@ -385,6 +389,8 @@ namespace Garveno.Translate.Helpers
                             projectAsset.AssetStatus = assetStatus;
                         }
 
+                        logger.LogError($"Update asset status from {projectAsset.AssetStatus} to {assetStatus}");
+                        contentRepository.Save(projectAsset, SaveAction.Default, AccessLevel.NoAccess);
                     }
                 }
                 catch (SqlException ex) when (ex.Number == 1205)
@@ -399,16 +405,6 @@ namespace Garveno.Translate.Helpers
                 catch (Exception ex)
                 {
                     logger.LogError($"Can not update asset status from {projectAsset.AssetStatus} to {assetStatus} due to {ex.Message}");
-                }
-                finally
-                {
-                    // The save lives in finally, so it runs after the try succeeds and also after
-                    // either catch block has handled an error.
-                    if (projectAsset != null)
-                    {
-                        logger.LogError($"Update asset status from {projectAsset.AssetStatus} to {assetStatus}");
-                        contentRepository.Save(projectAsset, SaveAction.Default, AccessLevel.NoAccess);
-                    }
                 }
             }
         }
@@ -611,6 +607,7 @@ namespace Garveno.Translate.Helpers
             if (accessTokenResponse == null || string.IsNullOrEmpty(accessTokenResponse.AccessToken))
             {
                 logger.LogError("GetApiAccessSetting:: Error: Could not get access token");
+                return apiSetting;
             }
             // The switch to the REST URL must happen after the token call and before a new service
             // is built, since the service is created from these settings.
@@ -649,6 +646,7 @@ namespace Garveno.Translate.Helpers
             if (accessTokenResponse == null || string.IsNullOrEmpty(accessTokenResponse.AccessToken))
             {
                 logger.LogError("GetTranslationProviders:: Error: Could not get access token");
+                return null;
             }
             apiSetting.RestUrl = workspace.RestUrl;
 
@@ -659,9 +657,9 @@ namespace Garveno.Translate.Helpers
                 logger.LogError("GetTranslationProviders:: Error: Could not get provides");
             }
 
-            // The provider list is read without a null check on providers or Embedded, and the log
-            // calls above do not stop execution.
-            var providerList = providers.Embedded.Providers;
+            // The provider list is read with null-conditional access on providers and Embedded, and
+            // the log calls above do not stop execution.
+            var providerList = providers?.Embedded?.Providers;
             if (providerList == null)
             {
                 logger.LogError("GetTranslationProviders:: Error: provides is null");
