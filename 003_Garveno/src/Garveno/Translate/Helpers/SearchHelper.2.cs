@@ -31,9 +31,17 @@ namespace Garveno.Translate.Helpers
                     var guid = Guid.Empty;
                     if (Guid.TryParse(guidPart, out guid))
                     {
-                        var content = contentRepository.Get<IContent>(guid);
-                        // Get throws rather than returning null for missing content, which would
-                        // abort the remaining items via the catch.
+                        IContent content;
+                        try
+                        {
+                            content = contentRepository.Get<IContent>(guid);
+                        }
+                        catch (ContentNotFoundException)
+                        {
+                            continue;
+                        }
+                        // Get throws rather than returning null for missing content; such items
+                        // are skipped.
                         if (content != null && content is ContentData)
                         {
                             searchResult.Add(content as ContentData);
