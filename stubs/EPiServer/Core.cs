@@ -534,6 +534,11 @@ namespace EPiServer.Core
         }
     }
 
+    public class AccessDeniedException : EPiServerException
+    {
+        public AccessDeniedException() : base("Access was denied") { }
+    }
+
     public class ContentNotFoundException : EPiServerException
     {
         public ContentNotFoundException(ContentReference contentLink)

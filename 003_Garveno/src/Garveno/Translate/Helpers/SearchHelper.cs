@@ -33,7 +33,19 @@ namespace Garveno.Translate.Helpers
                     // are skipped rather than failing the whole search.
                     if (!Guid.TryParse(indexResponseItem.Id.Split(new[] { '|' })[0], out result)) continue;
 
-                    var content = repository.Get<IContent>(result);
+                    IContent content;
+                    try
+                    {
+                        content = repository.Get<IContent>(result);
+                    }
+                    catch (ContentNotFoundException)
+                    {
+                        continue;
+                    }
+                    catch (AccessDeniedException)
+                    {
+                        continue;
+                    }
                     if (content == null) continue;
                     // Content that isn't ContentData is skipped, so the list may be shorter than
                     // the hit count.
