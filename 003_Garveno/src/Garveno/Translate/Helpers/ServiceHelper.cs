@@ -34,6 +34,7 @@ using Garveno.Translate.Helpers;
 using Garveno.Translate.Xml;
 using Polly;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -55,12 +56,13 @@ namespace Garveno.Translate.Helpers
         /// XML.
         /// </summary>
         private static XmlSerializer _wrappedAssetSerializer;
+        private static readonly ConcurrentDictionary<Type, XmlSerializer> _assetSerializers = new ConcurrentDictionary<Type, XmlSerializer>();
         private static readonly ISourceXmlParser sourceXmlParser;
         /// <summary>
         /// Timestamp format for the UTC prefixes written into asset and project Log fields, both on
         /// success and on failure.
         /// </summary>
-        private const string FormatDate = "dd/MM/yyyy HH:ss";
+        private const string FormatDate = "dd/MM/yyyy HH:mm";
         /// <summary>
         /// Shared by all calls. SetApiSetting, DoPublishItem and ApproveCompletedJob assign it. The
         /// sending path, AllowSendToTranslation, the request helpers, archiving and status queries
@@ -585,14 +587,14 @@ namespace Garveno.Translate.Helpers
 
             // Deserializes the asset's downloaded XML as the type chosen by GetAssetXmlType. The
             // extra types let the serializer handle the block and link arrays nested inside the
-            // root. A new serializer is built for each asset.
-            var serializer = new XmlSerializer(GetAssetXmlType(asset), new System.Type[] {
+            // root. One serializer is built per root type and reused for later assets.
+            var serializer = _assetSerializers.GetOrAdd(GetAssetXmlType(asset), t => new XmlSerializer(t, new System.Type[] {
                 typeof(Garveno.Translate.Xml.GenericString[]),
                 typeof(Garveno.Translate.Xml.Block),
                 typeof(Garveno.Translate.Xml.Block[]),
                 typeof(Xml.Link),
                 typeof(Xml.Link[])
-            });
+            }));
 
             var xmlSource = asset.DownloadedXML;
             // A leading U+FEFF byte order mark character is removed before the string is handed to
@@ -1078,11 +1080,7 @@ namespace Garveno.Translate.Helpers
                     newSendProjectModel.Assets.Add(wrappedAsset);
                     newSendProjectModel.AssetTaskCount = newSendProjectModel.TargetLanguages.Length;
                 }
-                // Whichever branch ran, the parser assets are appended to the list and
-                // AssetTaskCount is set to the full list size. SendJobToContentApi later keeps one
-                // asset per EPiServerPageID.
-                newSendProjectModel.Assets.AddRange(assetsFromProject);
-                newSendProjectModel.AssetTaskCount = newSendProjectModel.Assets.Count;
+                // SendJobToContentApi later keeps one asset per EPiServerPageID.
                 var errorCancel = await AllowSendToTranslation(contentRepository, translationProject, logger).ConfigureAwait(false);
                 // If the project was cancelled or deleted meanwhile, sending and the save are
                 // skipped, but statistics still run. For a cancelled project,
@@ -1401,7 +1399,7 @@ namespace Garveno.Translate.Helpers
             // children are deleted, and a cancellation message is returned. A missing project
             // yields a deletion message. It uses the shared service instance and settings.
             var latestProject = contentRepository.Get<TranslationProject>(new ContentReference(translationProject.ContentLink.ID), LanguageSelector.MasterLanguage());
-            if ((!string.IsNullOrEmpty(translationProject.JobId) && latestProject.Status == TranslationProjectStatusEnum.Cancelling) || (latestProject == null && !string.IsNullOrEmpty(translationProject.JobId)))
+            if (!string.IsNullOrEmpty(translationProject.JobId) && (latestProject == null || latestProject.Status == TranslationProjectStatusEnum.Cancelling))
             {
                 await _instanceContentApiService.DeleteTransactionJob(_apiSetting.AuthProvider, translationProject.JobId).ConfigureAwait(false);
             }
