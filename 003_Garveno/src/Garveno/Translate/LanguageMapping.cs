@@ -52,7 +52,7 @@ namespace Garveno.Translate
             if (languageMappingXml != null)
             {
                 var result =
-                    DeserializeLanguageXml(languageMappingXml).Language.FirstOrDefault(x => x.ClayTablet.Equals(clayTabletlangString));
+                    DeserializeLanguageXml(languageMappingXml).Language.FirstOrDefault(x => string.Equals(x.ClayTablet, clayTabletlangString));
                 if (result == null)
                 {
                     return GetClayTabletFallBack(clayTabletlangString);
