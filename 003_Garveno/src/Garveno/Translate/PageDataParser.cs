@@ -173,7 +173,7 @@ namespace Garveno.Translate
                 // Only blocks carry both directions of reference; pages and commerce nodes carry
                 // only the blocks they include.
                 block.IncludedBlockIds = assetMap.ReferencedContent != null ? assetMap.ReferencedContent.Split(',') : null;
-                block.IncludedInPages = assetMap.ReferencingContent != null ? assetMap.ReferencingContent.Split(',') : null;
+                block.IncludedInPages = assetMap.ReferencingContent != null ? assetMap.ReferencingContent.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries) : null;
                 block.InternalUrl = string.Format("{0}{1}", SiteDefinition.Current.SiteUrl, PageEditing.GetEditUrl(content.ContentLink));
                 return block;
             }
@@ -276,7 +276,7 @@ namespace Garveno.Translate
                     },
                     Property = pageProperties != null ? pageProperties.ToArray() : null,
                 };
-                block.IncludedInPages = assetMap.ReferencingContent != null ? assetMap.ReferencingContent.Split(',') : null;
+                block.IncludedInPages = assetMap.ReferencingContent != null ? assetMap.ReferencingContent.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries) : null;
                 var blockXml = block;
                 _blockSerializer.Serialize(stringWriter, blockXml);
                 return;
@@ -299,7 +299,7 @@ namespace Garveno.Translate
                     },
                     Property = pageProperties != null ? pageProperties.ToArray() : null,
                 };
-                page.IncludedBlockIds = assetMap.ReferencedContent != null ? assetMap.ReferencedContent.Split(',') : null;
+                page.IncludedBlockIds = assetMap.ReferencedContent != null ? assetMap.ReferencedContent.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries) : null;
                 var xml = page;
                 _pageSerializer.Serialize(stringWriter, xml);
                 return;
@@ -318,7 +318,7 @@ namespace Garveno.Translate
                 },
                 Property = pageProperties.ToArray(),
             };
-            commerce.IncludedBlockIds = assetMap.ReferencedContent != null ? assetMap.ReferencedContent.Split(',') : null;
+            commerce.IncludedBlockIds = assetMap.ReferencedContent != null ? assetMap.ReferencedContent.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries) : null;
             var commerceXml = commerce;
             _commerceNodeSerializer.Serialize(stringWriter, commerceXml);
         }
@@ -338,8 +338,10 @@ namespace Garveno.Translate
             // string.
             assetMap.ReferencedAssets = string.Join(",", referredAssets);
             // string.Join on an empty array gives an empty string, never null, so the null checks
-            // on these fields in the packaging methods always pass; an empty value then splits
-            // into one empty element, not an empty array.
+            // on these fields in the packaging methods always pass. The individual packages and
+            // IncludedInPages drop empty entries when splitting, so an empty value yields an empty
+            // array; for the grouped file an empty value splits into one empty id, which
+            // InjectBlockNodes needs to give the block an IncludedBlocks list and then removes.
             assetMap.ReferencingContent = string.Join(",", referringContent);
             assetMap.ReferencedContent = string.Join(",", referencedContent);
             
