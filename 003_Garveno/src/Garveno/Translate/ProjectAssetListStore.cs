@@ -94,7 +94,15 @@ namespace Garveno.Translate
                         // Status and AssetID are set whatever the item turns out to be, so an item
                         // that is neither page nor block still gets a row, with empty type, name,
                         // link and location.
-                        IContentData iContentData = _contentRepository.Get<IContentData>(asset.ItemRef);
+                        IContentData iContentData = null;
+                        try
+                        {
+                            iContentData = _contentRepository.Get<IContentData>(asset.ItemRef);
+                        }
+                        catch (Exception itemEx)
+                        {
+                            LogHelper.GetLogger().LogError("projectassetliststore", itemEx);
+                        }
                         ProjectAssetModel projectAssetModel = new ProjectAssetModel();
                         projectAssetModel.Status = asset.Status;
                         projectAssetModel.AssetID = asset.AssetID;
@@ -150,8 +158,8 @@ namespace Garveno.Translate
                     }
                     // start is the number of sorted rows to skip, and length is how many to return
                     // (10 when empty). For example, start=20, length=10 returns rows 21 to 30; an
-                    // empty start skips 1.
-                    var resultPageNumber = string.IsNullOrEmpty(start) ? 1 : Convert.ToInt32(start);
+                    // empty start skips none.
+                    var resultPageNumber = string.IsNullOrEmpty(start) ? 0 : Convert.ToInt32(start);
                     var pageSize = string.IsNullOrEmpty(length) ? 10 : Convert.ToInt32(length);
                     //pagination setting by offset and total amounts
                     var result = assetoutput.AsQueryable().OrderBy(new SortColumn() { ColumnName = ordercolumn, SortDescending = orderby != "asc" }).Skip(resultPageNumber).Take(pageSize);
