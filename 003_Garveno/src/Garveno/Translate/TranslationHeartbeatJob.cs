@@ -31,8 +31,8 @@ namespace Garveno.Translate
     public class TranslationHeartbeatJob
     {
         /// <summary>
-        /// Type name stored on the registration; GetInstalledJob also tries the dot-separated form
-        /// of it.
+        /// Type name whose dot-separated form is stored on the registration; GetInstalledJob tries
+        /// both forms.
         /// </summary>
         private const string _typeName = "Garveno/Translate/TranslationHeartbeatJob";
         private static string _assemblyName = null;
@@ -101,7 +101,7 @@ namespace Garveno.Translate
             {
                 Name = "Translation heartbeat job",
                 MethodName = "Execute",
-                TypeName = _typeName,
+                TypeName = _typeName.Replace("/", "."),
                 AssemblyName = AssemblyName,
                 IsStaticMethod = true,
                 NextExecution = DateTime.Today,
