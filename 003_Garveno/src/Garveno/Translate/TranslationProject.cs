@@ -47,7 +47,7 @@ namespace Garveno.Translate
         /// Format for the timestamp prefix in the provider lookup error log below;
         /// ClientProviderSelectionFactory keeps its own copy.
         /// </summary>
-        private const string FormatDate = "dd/MM/yyyy HH:ss";
+        private const string FormatDate = "dd/MM/yyyy HH:mm";
 
         #region old Property
         [EditorDescriptor(EditorDescriptorType = typeof(MultiSelectEditorDescriptor))]
@@ -345,7 +345,7 @@ namespace Garveno.Translate
                 {
                     var subContent = new Dictionary<string, object>();
                     result.Add(property.Name, subContent);
-                    GetAllContentProperties((IContentData)property, subContent);
+                    GetAllContentProperties((IContentData)property.Value, subContent);
                 }
                 else if (property.Value != null)
                 {
@@ -652,7 +652,7 @@ namespace Garveno.Translate
 
     public class ClientProviderSelectionFactory : ISelectionFactory
     {
-        private const string FormatDate = "dd/MM/yyyy HH:ss";
+        private const string FormatDate = "dd/MM/yyyy HH:mm";
 
         /// <summary>
         /// Offers each provider with ProviderName as title and shortened text, storing ProviderId.
