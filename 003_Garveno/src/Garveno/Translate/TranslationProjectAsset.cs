@@ -54,7 +54,7 @@ namespace Garveno.Translate
                 {
                     Dictionary<string, object> dict = new Dictionary<string, object>();
                     result.Add(property.Name, dict);
-                    TranslationProjectAsset.GetAllContentProperties((IContentData)property, dict);
+                    TranslationProjectAsset.GetAllContentProperties((IContentData)property.Value, dict);
                 }
                 else if (property.Value != null)
                 {
@@ -145,7 +145,7 @@ namespace Garveno.Translate
         private PropertyDataCollection _properties = new PropertyDataCollection();
 
         /// <summary>
-        /// Loads the item by ItemRef and reads its PageName property for the name. Progress is
+        /// Loads the item by ItemRef and reads its content name for the name. Progress is
         /// rendered as text, so 40 becomes "40%".
         /// </summary>
         internal TranslationProjectAssetJson ToJsonModel(IContentRepository cr)
@@ -154,7 +154,7 @@ namespace Garveno.Translate
             return new TranslationProjectAssetJson()
             {
                 ID = this.ItemRef.ID,
-                Name = page.Property["PageName"].Value.ToString(),
+                Name = ((IContent)page).Name,
                 Status = this.PercentageComplete.ToString() + "%"
             };
         }
