@@ -39,10 +39,10 @@ namespace Garveno.Translate
         /// Used only for the Display text of the created date; the same date is also sent as a Unix
         /// timestamp.
         /// </summary>
-        private const string FormatDate = "dd/MM/yyyy HH:ss";
+        private const string FormatDate = "dd/MM/yyyy HH:mm";
 
         /// <summary>
-        /// start and length arrive as strings and default to 1 and 10 when empty, so start "20"
+        /// start and length arrive as strings and default to 0 and 10 when empty, so start "20"
         /// with length "10" skips 20 rows and returns the next 10. Filtering happens inside GetData
         /// before counting, which is why recordsFiltered simply copies recordsTotal.
         /// </summary>
@@ -62,7 +62,7 @@ namespace Garveno.Translate
                 result.recordsTotal = dataSource.Count();
                 result.recordsFiltered = result.recordsTotal;
 
-                int startRow = string.IsNullOrEmpty(start) ? 1 : Convert.ToInt32(start);
+                int startRow = string.IsNullOrEmpty(start) ? 0 : Convert.ToInt32(start);
                 int pageSize = string.IsNullOrEmpty(length) ? 10 : Convert.ToInt32(length);
 
                 // This OrderBy takes a SortColumn, so it is a project extension rather than the
@@ -285,7 +285,7 @@ namespace Garveno.Translate
                         }
 
                         string assetNameFilterLowered = CommonHelper.GetTrimmedOrEmptyString(assetFilterPrams.AssetName).ToLower();
-                        if(!string.IsNullOrEmpty(assetNameFilterLowered) && !projectError.Name.ToLower().Contains(assetNameFilterLowered))
+                        if(!string.IsNullOrEmpty(assetNameFilterLowered) && (projectError.Name == null || !projectError.Name.ToLower().Contains(assetNameFilterLowered)))
                         {
                             continue;
                         }
