@@ -51,7 +51,7 @@ namespace Garveno.Translate
 
                     if (projectInfo.HandleResults.FirstOrDefault() != null)
                     {
-                        translationProject.PercentageCompleted = Math.Max(projectInfo.HandleResults.Max(x => x.TranslationPercentage), translationProject.Status);
+                        translationProject.PercentageCompleted = Math.Max(projectInfo.HandleResults.Max(x => x.TranslationPercentage), translationProject.PercentageCompleted);
                     }
                 }
                 catch(Exception e)
@@ -153,7 +153,6 @@ namespace Garveno.Translate
 
                 translationProject = GetStatus(translationProject);
 
-                translationProject.Status = new Random().Next(0, 3);
                 contentRepository.Save(translationProject, EPiServer.DataAccess.SaveAction.Publish | EPiServer.DataAccess.SaveAction.ForceCurrentVersion, EPiServer.Security.AccessLevel.NoAccess);
             }
             catch (Exception e)
