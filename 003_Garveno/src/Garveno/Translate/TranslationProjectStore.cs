@@ -301,7 +301,7 @@ namespace Garveno.Translate
             resubmitProject.StatusStr = "";
             resubmitProject.Error = false;
             resubmitProject.ErrorMessage = string.Empty;
-            translationProject.SendDate = DateTime.UtcNow;
+            resubmitProject.SendDate = DateTime.UtcNow;
             repository.Save(resubmitProject, SaveAction.Publish | SaveAction.ForceCurrentVersion, AccessLevel.NoAccess);
           }
           return Rest(resultmodel);
