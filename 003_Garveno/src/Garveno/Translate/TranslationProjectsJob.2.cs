@@ -72,7 +72,7 @@ namespace Garveno.Translate {
             {
                 Name = "Translation projects updater",
                 MethodName = "Execute",
-                TypeName = _typeName,
+                TypeName = _typeName.Replace("/", "."),
                 AssemblyName = AssemblyName,
                 IsStaticMethod = true,
                 NextExecution = DateTime.Today,
@@ -174,8 +174,10 @@ namespace Garveno.Translate {
                         {
                             foreach (var asset in assetsList)
                             {
-                                asset.PercentageComplete = Math.Max(message.TranslationPercentage,
+                                var writableAsset = asset.CreateWritableClone() as TranslationProjectAsset;
+                                writableAsset.PercentageComplete = Math.Max(message.TranslationPercentage,
                                     asset.PercentageComplete);
+                                repo.Save(writableAsset, SaveAction.Save, AccessLevel.NoAccess);
                             }
                         } else
                         {
@@ -241,14 +243,15 @@ namespace Garveno.Translate {
 
                                 // Clearing the import and publish dates marks the new content as
                                 // not yet imported or published.
-                                asset.DownloadedXML = stringWriter.ToString();
-                                asset.PercentageComplete = 100;
-                                asset.ImportedDate = null;
-                                asset.PublishedDate = null;
+                                var writableAsset = asset.CreateWritableClone() as TranslationProjectAsset;
+                                writableAsset.DownloadedXML = stringWriter.ToString();
+                                writableAsset.PercentageComplete = 100;
+                                writableAsset.ImportedDate = null;
+                                writableAsset.PublishedDate = null;
                                 unwrappedAssetsCount++;
                                 hadAnyUpdates = true;
 
-                                repo.Save(asset, SaveAction.Save, AccessLevel.NoAccess);
+                                repo.Save(writableAsset, SaveAction.Save, AccessLevel.NoAccess);
                             }
                             if (hadAnyUpdates)
                             {
