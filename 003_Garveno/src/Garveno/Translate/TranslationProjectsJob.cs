@@ -47,7 +47,7 @@ namespace Garveno.Translate
         /// <summary>
         /// Used to timestamp the re-delivery entries written to asset and project logs.
         /// </summary>
-        private const string FormatDate = "dd/MM/yyyy HH:ss";
+        private const string FormatDate = "dd/MM/yyyy HH:mm";
 
         /// <summary>
         /// Written with slashes; GetInstalledJob also tries the dotted form, so a registration
@@ -423,8 +423,8 @@ namespace Garveno.Translate
                                         {
 
                                             // If deserialization fails, control goes to the outer
-                                            // catch: the failure is logged at debug level only, no
-                                            // asset of the project changes, and errors is not
+                                            // catch: the failure is logged as an error, no
+                                            // asset of the project changes, and errors is
                                             // increased.
                                             translatedResult = (Xml.TranslationProject)serializer.Deserialize(reader);
                                         }
@@ -521,7 +521,8 @@ namespace Garveno.Translate
                                     }
                                     catch (Exception e)
                                     {
-                                        logger.LogDebug("JobId " + jobId + " Error download xml : " + e);
+                                        logger.LogError("JobId " + jobId + " Error download xml", e);
+                                        errors++;
                                     }
                                 }
                             }
@@ -608,10 +609,9 @@ namespace Garveno.Translate
                 // a single re-delivery line.
                 if (isRedeliveryByTranslationService)
                 {
-                    // Cloned from translationProject, which was read before this update's changes,
-                    // so the fields set on writableTranslationProject above are not on this
-                    // object.
-                    TranslationProject canceledObj = translationProject.CreateWritableClone() as TranslationProject;
+                    // Cloned from writableTranslationProject when present, so the fields set on
+                    // it above are kept on this object.
+                    TranslationProject canceledObj = (writableTranslationProject ?? translationProject).CreateWritableClone() as TranslationProject;
                     if (canceledObj != null)
                     {
                         canceledObj.Status = (int)FenbeRio.EPiServer.Constants.ProjectStatus.Analysed;
