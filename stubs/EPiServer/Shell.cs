@@ -13,6 +13,9 @@ namespace EPiServer.Shell
 {
     public abstract class UIDescriptor
     {
+        public virtual string DefaultView { get; set; }
+
+        public virtual IEnumerable<string> DisabledViews { get; set; }
     }
 
     public class UIDescriptor<T> : UIDescriptor

@@ -403,7 +403,7 @@ namespace Garveno.Translate
     [UIDescriptorRegistration]
     public class RestrictAllPropertiesViewUIDescriptor : UIDescriptor<Workspace>
     {
-        public string DefaultView
+        public override string DefaultView
         {
             get
             {
@@ -413,7 +413,7 @@ namespace Garveno.Translate
             }
         }
 
-        public ICollection<string> DisabledViews
+        public override IEnumerable<string> DisabledViews
         {
             get
             {
