@@ -104,14 +104,11 @@ namespace EPiServer.Core.Internal
         public IEnumerable<T> GetChildren<T>(ContentReference contentLink, ILanguageSelector selector) where T : IContentData
         {
             var e = new ChildrenEventArgs(contentLink);
-            _events.RaiseLoadingChildren(e);
-            if (!e.CancelAction || e.ChildrenItems == null)
-            {
-                List<int> ids;
-                lock (_lock)
-                    ids = _items.Values.Where(i => i.ParentID == contentLink.ID && i.ID != contentLink.ID).Select(i => i.ID).OrderBy(i => i).ToList();
-                e.ChildrenItems = ids.Select(id => Load(new ContentReference(id), selector, false)).Where(c => c != null).ToList();
-            }
+            List<int> ids;
+            lock (_lock)
+                ids = _items.Values.Where(i => i.ParentID == contentLink.ID && i.ID != contentLink.ID).Select(i => i.ID).OrderBy(i => i).ToList();
+            e.ChildrenItems = ids.Select(id => Load(new ContentReference(id), selector, false)).Where(c => c != null).ToList();
+            _events.RaiseLoadedChildren(e);
             return e.ChildrenItems.OfType<T>().ToList();
         }
 

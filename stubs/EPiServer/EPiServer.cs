@@ -75,17 +75,17 @@ namespace EPiServer
     public interface IContentEvents
     {
         event EventHandler<ContentEventArgs> LoadedContent;
-        event EventHandler<ChildrenEventArgs> LoadingChildren;
+        event EventHandler<ChildrenEventArgs> LoadedChildren;
     }
 
     /// <summary>The content events; InMemoryContentRepository raises them.</summary>
     public class ContentEvents : IContentEvents
     {
         public event EventHandler<ContentEventArgs> LoadedContent;
-        public event EventHandler<ChildrenEventArgs> LoadingChildren;
+        public event EventHandler<ChildrenEventArgs> LoadedChildren;
 
         public virtual void RaiseLoadedContent(ContentEventArgs e) { LoadedContent?.Invoke(this, e); }
-        public virtual void RaiseLoadingChildren(ChildrenEventArgs e) { LoadingChildren?.Invoke(this, e); }
+        public virtual void RaiseLoadedChildren(ChildrenEventArgs e) { LoadedChildren?.Invoke(this, e); }
     }
 
     public class ReferenceInformation

@@ -47,7 +47,7 @@ namespace Garveno.Translate
         protected void InitializeChannelLogic()
         {
             var events = ServiceLocator.Current.GetInstance<IContentEvents>();
-            events.LoadingChildren += Instance_LoadedChildren;
+            events.LoadedChildren += Instance_LoadedChildren;
             events.LoadedContent += Instance_LoadedContent;
         }
 
