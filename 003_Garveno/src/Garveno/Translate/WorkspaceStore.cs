@@ -20,8 +20,6 @@ namespace Garveno.Translate
     [RestStore("workspacestore")]
     public class WorkspaceStore : RestControllerBase
     {        
-        private static ApiSetting _apiSetting;
-        private static IContentApiService _instanceContentApiService;
         private static IContentApiRepository _instanceContentApiRepository;
         private static GarvenoLogService _garvenoLogService = ConnectorHelper.GetGarvenoLogService();
        
@@ -112,13 +110,13 @@ namespace Garveno.Translate
                 r.DeleteChildren(project.ContentLink, true, AccessLevel.NoAccess);
                 r.Delete(project.ContentLink, true, AccessLevel.NoAccess);
 
-                _apiSetting = await ConnectorHelper.GetApiAccessSetting(ws).ConfigureAwait(false);
-                if (_apiSetting == null || string.IsNullOrEmpty(_apiSetting.AuthProvider))
-                    return null;
-                _instanceContentApiService = new ContentApiService(_apiSetting, _garvenoLogService);
+                var apiSetting = await ConnectorHelper.GetApiAccessSetting(ws).ConfigureAwait(false);
+                if (apiSetting == null || string.IsNullOrEmpty(apiSetting.AuthProvider))
+                    return Rest(resultModel);
+                var contentApiService = new ContentApiService(apiSetting, _garvenoLogService);
 
                 if (!string.IsNullOrEmpty(wr.JobId))
-                    await _instanceContentApiService.DeleteTransactionJob(_apiSetting.AuthProvider, wr.JobId).ConfigureAwait(false);
+                    await contentApiService.DeleteTransactionJob(apiSetting.AuthProvider, wr.JobId).ConfigureAwait(false);
 
                 logger.LogDebug("Deleted project " + wr.Name + " - projectId: " + wr.JobId);
             }
