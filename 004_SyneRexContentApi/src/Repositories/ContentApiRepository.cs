@@ -401,9 +401,9 @@ namespace SyneRex.ContentApi.Repositories
             {
                 try
                 {
-                    // The file name goes into the query string without encoding, so characters
-                    // such as "&" or spaces change the URL.
-                    var sourceFile = await _httpClientHelper.PostRequest<SourceFile>("jobs/" + sourceFileInfo.JobId + "/sourcefiles?fileName=" + sourceFileInfo.Filename, null)
+                    // The file name is escaped before it goes into the query string, so characters
+                    // such as "&" or spaces do not change the URL.
+                    var sourceFile = await _httpClientHelper.PostRequest<SourceFile>("jobs/" + sourceFileInfo.JobId + "/sourcefiles?fileName=" + Uri.EscapeDataString(sourceFileInfo.Filename), null)
                         .ConfigureAwait(false);
                     // A null response counts as a failure and goes through the same retry path.
                     if (sourceFile == null)
@@ -507,14 +507,16 @@ namespace SyneRex.ContentApi.Repositories
                     "file",
                     Path.GetFileName(sourceFileInfo.Filename));
 
-                // This replaces the shared client for good. Later calls through this instance lose
-                // the base address and auth headers, while _httpClientHelper keeps the old client.
-                _client = new HttpClient();
-                _client.DefaultRequestHeaders.Add("sastoken", sourceFileInfo.FmsSASToken);
-
+                // A separate client is used for this upload and disposed afterwards, so the shared
+                // client and its base address and auth headers stay as they are.
                 var cancellationToken = new CancellationToken();
 
-                HttpResponseMessage response = await _client.PostAsync(uri, form, cancellationToken).ConfigureAwait(false);
+                HttpResponseMessage response;
+                using (var client = new HttpClient())
+                {
+                    client.DefaultRequestHeaders.Add("sastoken", sourceFileInfo.FmsSASToken);
+                    response = await client.PostAsync(uri, form, cancellationToken).ConfigureAwait(false);
+                }
                 if (response.IsSuccessStatusCode)
                 {
                     await response.Content.ReadAsStringAsync().ContinueWith(x =>
