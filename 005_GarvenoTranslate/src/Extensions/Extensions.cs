@@ -61,7 +61,8 @@ namespace Garveno.Translate.Extensions
                     ContentReference cr = new ContentReference(block.Id);
                     IContentRepository _cr = ServiceLocator.Current.GetInstance<IContentRepository>();
                     BlockData cd = _cr.Get<BlockData>(cr, sourceLanguage);
-                    BlockData translattedVersion = _cr.Get<BlockData>(cr, targetLanguage);
+                    BlockData translattedVersion;
+                    _cr.TryGet<BlockData>(cr, targetLanguage, out translattedVersion);
 
                     // A missing target language branch is created first so there is something to
                     // clone and save.
