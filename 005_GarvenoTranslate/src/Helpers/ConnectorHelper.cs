@@ -186,9 +186,12 @@ namespace Garveno.Translate.Helpers
 
         private static Type ResolveBackingType(Type backingType)
         {
-            // Subclass check only: passing PropertyString or PropertyLongString itself returns
-            // null.
-            if (backingType.IsSubclassOf(typeof(PropertyLongString)))
+            // Accepts PropertyString or PropertyLongString itself, or any subclass of them.
+            if (backingType == typeof(PropertyString))
+            {
+                return typeof(PropertyString);
+            }
+            if (backingType == typeof(PropertyLongString) || backingType.IsSubclassOf(typeof(PropertyLongString)))
             {
                 return typeof(PropertyLongString);
             }
