@@ -24,7 +24,7 @@ namespace Garveno.Translate
         {
             var result = new ResultModel { Result = "Post" };
             var contentRepository = ServiceLocator.Current.GetInstance<IContentRepository>();
-            var translationProject = contentRepository.Get<TranslationProject>(new ContentReference(int.Parse(entity)), LanguageSelector.MasterLanguage());
+            var translationProject = (TranslationProject)contentRepository.Get<TranslationProject>(new ContentReference(int.Parse(entity)), LanguageSelector.MasterLanguage()).CreateWritableClone();
 
             if(translationProject.DoImport.HasValue && DateTime.UtcNow.Subtract(translationProject.DoImport.Value).TotalHours < 24)
             {
@@ -65,7 +65,7 @@ namespace Garveno.Translate
             {
                 var contentRepository = ServiceLocator.Current.GetInstance<IContentRepository>();
 
-                var translationProject = contentRepository.Get<TranslationProject>(id, LanguageSelector.MasterLanguage());
+                var translationProject = (TranslationProject)contentRepository.Get<TranslationProject>(id, LanguageSelector.MasterLanguage()).CreateWritableClone();
 
                 if (translationProject.Status == (int)TranslationProjectStatus.NotSent)
                 {
