@@ -119,13 +119,13 @@ namespace Garveno.Translate
                         List<PagePropertiesProperty> propertiesList = ConnectorHelper.GetPropertiesList(block, sourceLanguage, referencedBlocksToBeTranslated);
                         if (propertiesList != null)
                         {
-                            // Only references already in the dictionary are listed. Nested blocks
-                            // that are mapped further down in this call, after this line, are not
-                            // included in this block's referenced assets.
-                            var referredAssets = (from c in contentRefToAssetIdDictionary where referencedBlocksToBeTranslated.Any(b => b.ID == c.Key) select c.Value).ToList();
+                            // Nested blocks are mapped before the references are listed, so they
+                            // are included in this block's referenced assets.
                             string assetID = Guid.NewGuid().ToString().ToLower();
-                            StoreAssetMap(translationProject, blockContentReference, targetLanguage, assetID, referredAssets);
                             contentRefToAssetIdDictionary.Add(blockContentReference.ID, assetID);
+                            var nestedAssets = GetAssetsFromBlocks(translationProject, sourceLanguage, targetLanguage, contentRefToAssetIdDictionary, referencedBlocksToBeTranslated);
+                            var referredAssets = (from c in contentRefToAssetIdDictionary where c.Key != blockContentReference.ID && referencedBlocksToBeTranslated.Any(b => b.ID == c.Key) select c.Value).ToList();
+                            StoreAssetMap(translationProject, blockContentReference, targetLanguage, assetID, referredAssets);
 
                             try
                             {
@@ -143,7 +143,7 @@ namespace Garveno.Translate
 
                             // Nested blocks are appended after their parent, so the returned list
                             // is in parent-first order.
-                            assets.AddRange(GetAssetsFromBlocks(translationProject, sourceLanguage, targetLanguage, contentRefToAssetIdDictionary, referencedBlocksToBeTranslated));
+                            assets.AddRange(nestedAssets);
                         }
                     }
                 }
