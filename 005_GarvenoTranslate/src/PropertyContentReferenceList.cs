@@ -37,7 +37,7 @@ namespace Garveno.Translate
         {
             _references = new List<ContentReference>();
             // Empty segments are skipped, so "12||34" yields two references.
-            foreach (var s in value.Split(new[] {Separator}, StringSplitOptions.RemoveEmptyEntries))
+            foreach (var s in (value ?? string.Empty).Split(new[] {Separator}, StringSplitOptions.RemoveEmptyEntries))
             {
                 _references.Add(new ContentReference(s));
             }
@@ -56,7 +56,7 @@ namespace Garveno.Translate
 
         public override bool IsNull
         {
-            get { return References.Count < 0; }
+            get { return References.Count == 0; }
         }
         public override object Value
         {
