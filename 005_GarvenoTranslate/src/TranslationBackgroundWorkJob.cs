@@ -28,6 +28,8 @@ namespace Garveno.Translate
     public class TranslationBackgroundWorkJob
     {
         private static string _typeName = "Garveno.Translate.TranslationBackgroundWorkJob";
+        private static readonly Lazy<XmlSerializer> _pageSerializer = new Lazy<XmlSerializer>(() => new XmlSerializer(typeof(Page), new[] { typeof(Block), typeof(Block[]), typeof(Link), typeof(Link[]) }));
+        private static readonly Lazy<XmlSerializer> _blockSerializer = new Lazy<XmlSerializer>(() => new XmlSerializer(typeof(Block), new[] { typeof(Block), typeof(Block[]), typeof(Link), typeof(Link[]) }));
         private static string _assemblyName = null;
         private static string AssemblyName
         {
@@ -176,7 +178,9 @@ namespace Garveno.Translate
         {
             // Reuses the existing target-language branch if there is one, otherwise creates it
             // from the same item.
-            var targetPage = contentRepository.Get<PageData>(asset.Item, targetLanguage) ?? contentRepository.CreateLanguageBranch<PageData>(asset.Item, targetLanguage);
+            PageData targetPage;
+            if (!contentRepository.TryGet(asset.Item, targetLanguage, out targetPage))
+                targetPage = contentRepository.CreateLanguageBranch<PageData>(asset.Item, targetLanguage);
             var writableTargetPage = targetPage.CreateWritableClone();
             // Only properties declared on the concrete page type are considered, not those
             // inherited from PageData itself, and only types that ConnectorHelper allows copying.
@@ -202,7 +206,7 @@ namespace Garveno.Translate
 
         private static void DeserializePage(TranslationProjectAsset asset, PageData pageData, LanguageSelector sourceLanguage, LanguageSelector targetLanguage)
         {
-            var xmlSerializer = new XmlSerializer(typeof(Page), new[] { typeof(Block), typeof(Block[]), typeof(Link), typeof(Link[]) });
+            var xmlSerializer = _pageSerializer.Value;
             var downloadedXML = asset.DownloadedXML;
             // 65279 is the byte order mark character; XmlReader rejects it as leading text when
             // reading from a string, so it is stripped. An empty DownloadedXML throws here and is
@@ -234,7 +238,9 @@ namespace Garveno.Translate
 
         private static void ImportBlockAsset(IContentRepository contentRepository, TranslationProjectAsset asset, BlockData sourceBlock, LanguageSelector sourceLanguage, LanguageSelector targetLanguage)
         {
-            var targetBlock = contentRepository.Get<BlockData>(asset.Item, targetLanguage) ?? contentRepository.CreateLanguageBranch<BlockData>(asset.Item, targetLanguage);
+            BlockData targetBlock;
+            if (!contentRepository.TryGet(asset.Item, targetLanguage, out targetBlock))
+                targetBlock = contentRepository.CreateLanguageBranch<BlockData>(asset.Item, targetLanguage);
             var writableTargetBlock = targetBlock.CreateWritableClone();
             foreach (var propertyInfo in targetBlock.GetType().GetProperties().Where(x => !typeof(BlockData).GetProperties().Select(y => y.Name).Contains(x.Name)).Where(x => ConnectorHelper.PropertyTypeValueShouldBeCopied(x.PropertyType)))
             {
@@ -265,15 +271,13 @@ namespace Garveno.Translate
             // draft set here.
             var contentLink = contentRepository.Save(content, SaveAction.Save | SaveAction.SkipValidation, AccessLevel.NoAccess);
             var versionRepository = ServiceLocator.Current.GetInstance<IContentVersionRepository>();
-            // Assumes List returns versions oldest first, so Last is the version just saved;
-            // making it the common draft is what PublishAsset later loads.
-            var commonDraftLink = versionRepository.List(contentLink).Last().ContentLink;
-            versionRepository.SetCommonDraft(commonDraftLink);
+            // The version just saved becomes the common draft, which PublishAsset later loads.
+            versionRepository.SetCommonDraft(contentLink);
         }
 
         private static void DeserializeBlock(TranslationProjectAsset asset, BlockData blockData, LanguageSelector sourceLanguage, LanguageSelector targetLanguage)
         {
-            var xmlSerializer = new XmlSerializer(typeof(Block), new[] { typeof(Block), typeof(Block[]), typeof(Link), typeof(Link[]) });
+            var xmlSerializer = _blockSerializer.Value;
             var downloadedXML = asset.DownloadedXML;
             if (downloadedXML[0] == 65279)
                 downloadedXML = downloadedXML.Substring(1);
