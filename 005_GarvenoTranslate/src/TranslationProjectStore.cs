@@ -59,7 +59,7 @@ namespace Garveno.Translate
 
                     if (project.HandleResults.FirstOrDefault() != null)
                     {
-                        translationProject.PercentageCompleted = Math.Max(project.HandleResults.Max(x => x.TranslationPercentage), translationProject.Status);
+                        translationProject.PercentageCompleted = Math.Max(project.HandleResults.Max(x => x.TranslationPercentage), translationProject.PercentageCompleted);
                     }
 
                 }
@@ -165,7 +165,6 @@ namespace Garveno.Translate
                 TranslationProject translationProject = contentRepository.Get<TranslationProject>(reference, LanguageSelector.MasterLanguage());
 
                 translationProject = GetStatus(translationProject);
-                translationProject.Status = new Random().Next(0,3);
 
                 contentRepository.Save(translationProject, SaveAction.ForceCurrentVersion | SaveAction.Publish, EPiServer.Security.AccessLevel.NoAccess);
             }
