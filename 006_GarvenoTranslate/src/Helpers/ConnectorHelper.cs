@@ -215,9 +215,9 @@ namespace Garveno.Translate.Helpers
                         propertyValue.Id = property.Name + "." + blockDataProperty.Name;
                         propertyValue.Translate = true;
                         propertyValue.Type = dataType;
-                        // Custom values are read from the page's property collection by the inner
-                        // property name, not from the block.
-                        propertyValue.Data = customTranslation ? GetCustomValue(page, blockDataProperty, dataType) : block.GetPropertyValue(blockDataProperty.Name);
+                        // Custom values are read from the block's property collection by the inner
+                        // property name.
+                        propertyValue.Data = customTranslation ? (string)block.Property[blockDataProperty.Name].SaveData(block.Property) : block.GetPropertyValue(blockDataProperty.Name);
                         if (propertyValue.Data != null)
                         {
                             result.Add(propertyValue);
