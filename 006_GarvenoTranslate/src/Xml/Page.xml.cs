@@ -163,6 +163,11 @@ namespace Garveno.Translate.Xml
             {
                 // On input a CDATA section is unwrapped back to its string value, so reading and
                 // writing round-trip to the same string.
+                var nodes = value as XmlNode[];
+                if (nodes != null && nodes.Length == 1 && nodes[0] is XmlCDataSection)
+                {
+                    value = nodes[0];
+                }
                 if (value is XmlCDataSection)
                 {
                     _Data = ((XmlCDataSection)value).Value;
