@@ -47,6 +47,7 @@ namespace Garveno.Translate
                 result.ErrorMessage = "This project cannot be edited.";
                 return Rest(result);
             }
+            project = (TranslationProject)project.CreateWritableClone();
             if (project.Content == null)
             {
                 project.Content = new ContentArea();
@@ -75,7 +76,9 @@ namespace Garveno.Translate
                 }
                 catch (Exception e)
                 {
-                    //ignored
+                    result.Error = true;
+                    result.ErrorMessage = e.Message;
+                    return Rest(result);
                 }
             }
             contentRepo.Save(project, SaveAction.Publish | SaveAction.ForceNewVersion, AccessLevel.NoAccess);
