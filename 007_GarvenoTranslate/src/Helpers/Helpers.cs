@@ -179,8 +179,8 @@ namespace Garveno.Translate.Helpers
 					translateProperty.Id = property.Name + "." + blockProperty.Name;
 					translateProperty.Translate = true;
 					translateProperty.Type = bdPropType;
-					// GetCustomValue looks the name up on the page, not the block.
-					translateProperty.Data = shouldTryToImplementCorrectBackingType ? GetCustomValue(page, blockProperty, bdPropType) : bd.GetPropertyValue(blockProperty.Name);
+					// The stored string form is read from the block's own property collection.
+					translateProperty.Data = shouldTryToImplementCorrectBackingType ? (string)bd.Property[blockProperty.Name].SaveData(bd.Property) : bd.GetPropertyValue(blockProperty.Name);
 					
 					if (translateProperty.Data != null)
 					{
