@@ -30,7 +30,7 @@ namespace Garveno.Translate
             var result = new ResultModel { Result = "Post" };
 
             var contentRepository = ServiceLocator.Current.GetInstance<IContentRepository>();
-            var project = contentRepository.Get<TranslationProject>(new ContentReference(int.Parse(entity)), LanguageSelector.MasterLanguage());
+            var project = (TranslationProject)contentRepository.Get<TranslationProject>(new ContentReference(int.Parse(entity)), LanguageSelector.MasterLanguage()).CreateWritableClone();
 
             // An import started less than 24 hours ago blocks a new one. An older DoImport is
             // treated as stale, so it can be started again.
@@ -77,7 +77,7 @@ namespace Garveno.Translate
             try
             {
                 IContentRepository contentRepository = ServiceLocator.Current.GetInstance<IContentRepository>();
-                var project = contentRepository.Get<TranslationProject>(id, LanguageSelector.MasterLanguage());
+                var project = (TranslationProject)contentRepository.Get<TranslationProject>(id, LanguageSelector.MasterLanguage()).CreateWritableClone();
                 if (project.Status == DataAbstraction.RuntimeModel.prototype_TranslationProjectModelStatus.NotSent)
                 {
                     result.ErrorMessage = "Cant cancel projects not sent for translation";
