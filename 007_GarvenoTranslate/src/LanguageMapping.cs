@@ -30,7 +30,7 @@ namespace Garveno.Translate
             {
                 var xml = DeserializeLanguageXml(languageMappingXml);
                 // Matching is exact and case-sensitive, so "en-us" does not match "en-US".
-                var lang = xml.Language.FirstOrDefault(x => x.EPiServer.Equals(langString));
+                var lang = xml.Language?.FirstOrDefault(x => x.EPiServer.Equals(langString));
 
                 if (lang == null)
                 {
