@@ -71,6 +71,7 @@ namespace Garveno.Translate
                     // Assigning a list replaces the cached references without changing LongString;
                     // SaveData serialises from that list.
                     _references = value as List<ContentReference>;
+                    _loaded = true;
                 }
                 else if (value is string)
                 {
