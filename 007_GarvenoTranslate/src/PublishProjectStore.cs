@@ -41,7 +41,7 @@ namespace Garveno.Translate
             };
 
             var cr = ServiceLocator.Current.GetInstance<IContentRepository>();
-            var translationProject = cr.Get<TranslationProject>(new ContentReference(int.Parse(entity)), LanguageSelector.MasterLanguage());
+            var translationProject = cr.Get<TranslationProject>(new ContentReference(int.Parse(entity)), LanguageSelector.MasterLanguage()).CreateWritableClone() as TranslationProject;
             if (translationProject.DoPublish != null && DateTime.UtcNow.Subtract(translationProject.DoPublish.Value).TotalHours < 24)
             {
                 result.Error = true;
@@ -85,7 +85,7 @@ namespace Garveno.Translate
             try
             {
                 var cr = ServiceLocator.Current.GetInstance<IContentRepository>();
-                var translationProject = cr.Get<TranslationProject>(id, LanguageSelector.MasterLanguage());
+                var translationProject = cr.Get<TranslationProject>(id, LanguageSelector.MasterLanguage()).CreateWritableClone() as TranslationProject;
                 if (translationProject.Status == 0)
                 {
                     result.ErrorMessage = $"Cant cancel projects not sent for translation";
