@@ -122,7 +122,7 @@ namespace Garveno.Translate
         private static void DoImports(IContentRepository contentRepository, Workspace workspace)
         {
             // Only projects with DoImport set are processed on each run.
-            var projectsToImport = contentRepository.GetChildren<TranslationProject>(workspace.ContentLink).Where(p => p.DoImport.HasValue);
+            var projectsToImport = contentRepository.GetChildren<TranslationProject>(workspace.ContentLink).Where(p => p.DoImport.HasValue).Select(p => (TranslationProject)p.CreateWritableClone());
             IMyLogger logger = LogHelper.GetLogger();
 
             foreach (var project in projectsToImport)
@@ -220,7 +220,9 @@ namespace Garveno.Translate
         {
             // An existing target-language version is reused. Otherwise a new language branch is
             // created.
-            var container = contentRepository.Get<PageData>(asset.Item, targetLanguage) ?? contentRepository.CreateLanguageBranch<PageData>(asset.Item, targetLanguage);
+            PageData container;
+            if (!contentRepository.TryGet<PageData>(asset.Item, targetLanguage, out container))
+                container = contentRepository.CreateLanguageBranch<PageData>(asset.Item, targetLanguage);
 
             PageData userCopy = container.CreateWritableClone();
             // Only properties declared on the concrete content type are copied. Built-in PageData
@@ -248,15 +250,18 @@ namespace Garveno.Translate
                 SaveAfterImport(contentRepository, userCopy);
             }
 
+            asset = (TranslationProjectAsset)asset.CreateWritableClone();
             asset.ImportedDate = DateTime.UtcNow;
             // ForceCurrentVersion records the import date on the asset's current version without
             // creating a new version.
             contentRepository.Save(asset, EPiServer.DataAccess.SaveAction.Save | EPiServer.DataAccess.SaveAction.ForceCurrentVersion);
         }
 
+        private static readonly System.Xml.Serialization.XmlSerializer _pageXmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(Page), new[] { typeof(Block), typeof(Block[]), typeof(Link), typeof(Link[]) });
+
         private static void DeserializePage(TranslationProjectAsset asset, PageData pageData, LanguageSelector sourceLanguage, LanguageSelector targetLanguage)
         {
-            var xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(Page), new[] { typeof(Block), typeof(Block[]), typeof(Link), typeof(Link[]) });
+            var xmlSerializer = _pageXmlSerializer;
             var xmlString = asset.DownloadedXML;
 
             //Needs to remove the first character if it is a Byte Order Mark
@@ -319,6 +324,7 @@ namespace Garveno.Translate
                SaveAfterImport(contentRepository, saveableContent);
             }
 
+            asset = (TranslationProjectAsset)asset.CreateWritableClone();
             asset.ImportedDate = DateTime.UtcNow;
             contentRepository.Save(asset, EPiServer.DataAccess.SaveAction.Save | EPiServer.DataAccess.SaveAction.ForceCurrentVersion);
         }
@@ -329,12 +335,9 @@ namespace Garveno.Translate
 
             //Needed because else there will be two language versions after publish, to have only one approved version.
             var versionRepository = ServiceLocator.Current.GetInstance<IContentVersionRepository>();
-            // List(language) returns the versions of the content that was just saved. The last
-            // entry is taken as the version to mark as the common draft, so that publishing later
-            // leaves only one version per language. An empty list makes Last() throw.
-            var contentReference = versionRepository.List(language).Last().ContentLink;
-
-            versionRepository.SetCommonDraft(contentReference);
+            // The version that was just saved is marked as the common draft, so that publishing
+            // later leaves only one version per language.
+            versionRepository.SetCommonDraft(language);
         }
 
         private static void DeserializeBlock(TranslationProjectAsset asset, BlockData blockData, LanguageSelector sourceLanguage, LanguageSelector targetLanguage)
@@ -400,6 +403,7 @@ namespace Garveno.Translate
                 SaveAfterImport(contentRepository, userCopy as IContent);
             }
 
+            asset = (TranslationProjectAsset)asset.CreateWritableClone();
             asset.ImportedDate = DateTime.UtcNow;
             contentRepository.Save(asset, EPiServer.DataAccess.SaveAction.Save | EPiServer.DataAccess.SaveAction.ForceCurrentVersion);
         }
@@ -544,6 +548,7 @@ namespace Garveno.Translate
             
             contentRepository.Save(content, EPiServer.DataAccess.SaveAction.Publish | EPiServer.DataAccess.SaveAction.ForceCurrentVersion, EPiServer.Security.AccessLevel.NoAccess);
 
+            asset = (TranslationProjectAsset)asset.CreateWritableClone();
             asset.PublishedDate = DateTime.UtcNow;
             // The asset is published with PublishedDate set, so it is counted as already published
             // on later runs.
@@ -552,7 +557,7 @@ namespace Garveno.Translate
 
         private static void DoProjectSend(IContentRepository contentRepository, Workspace workspace)
         {
-            var projectsToSend = contentRepository.GetChildren<TranslationProject>(workspace.ContentLink).Where(p => p.Status == 101);
+            var projectsToSend = contentRepository.GetChildren<TranslationProject>(workspace.ContentLink).Where(p => p.Status == 101).Select(p => (TranslationProject)p.CreateWritableClone());
             var buildHelper = new BuildHelper();
             IMyLogger logger = LogHelper.GetLogger();
 
