@@ -90,7 +90,7 @@ namespace Garveno.Translate
                 {
                     var dic = new Dictionary<string, object>();
                     result.Add(prop.Name, dic);
-                    GetAllContentProperties((IContentData)prop, dic);
+                    GetAllContentProperties((IContentData)prop.Value, dic);
                 }
                 else
                     if (prop.Value != null)
