@@ -58,7 +58,7 @@ namespace Garveno.Translate
                     var myProject = claytablet.ReadProject(translationProject.ClayTabletID);
                     if (myProject.HandleResults.FirstOrDefault() != null)
                     {
-                        translationProject.PercentageCompleted = Math.Max(myProject.HandleResults.Max(x => x.TranslationPercentage), translationProject.Status);
+                        translationProject.PercentageCompleted = Math.Max(myProject.HandleResults.Max(x => x.TranslationPercentage), translationProject.PercentageCompleted);
                     }
                 }
                 catch (System.Exception ex)
@@ -163,7 +163,6 @@ namespace Garveno.Translate
                 ContentReference contentRef = new ContentReference(entity);
                 var translationProject = cr.Get<TranslationProject>(contentRef, LanguageSelector.MasterLanguage());
                 translationProject = GetStatus(translationProject);
-                translationProject.Status = new Random().Next(0, 3);
                 cr.Save(translationProject, EPiServer.DataAccess.SaveAction.ForceCurrentVersion | EPiServer.DataAccess.SaveAction.Publish, EPiServer.Security.AccessLevel.NoAccess);
             }
             catch (System.Exception ex)
