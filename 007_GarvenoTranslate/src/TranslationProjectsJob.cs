@@ -250,10 +250,10 @@ namespace Garveno.Translate
             var changeStatusAccumulator = 0;
             foreach(var assetReference in project.Assets.Items.Select(x => x.ContentLink))
             {
-                var asset = contentRepository.Get<TranslationProjectAsset>(assetReference);
-                    // Only assets at 100 or more that are waiting on referred assets and list some
+                var asset = (TranslationProjectAsset)contentRepository.Get<TranslationProjectAsset>(assetReference).CreateWritableClone();
+                    // Only assets at 100 or more, or waiting on referred assets, that list some
                     // references are re-checked.
-                    if (asset.PercentageComplete >= 100 && asset.PendingReferredAssetsCompletion &&
+                    if ((asset.PercentageComplete >= 100 || asset.PendingReferredAssetsCompletion) &&
                         !string.IsNullOrEmpty(asset.ReferencedAssets))
                     {
                         // ReferencedAssets holds comma-separated service asset IDs; empty entries
