@@ -23,6 +23,7 @@ namespace Garveno.Translate
     {
         private Workspace _workspace;
         private IContentLoader _contentloader;
+        private readonly object _referencesLock = new object();
 
         public void Initialize(InitializationEngine context)
         {
@@ -46,7 +47,7 @@ namespace Garveno.Translate
         protected void InitializeChannelLogic()
         {
             var events = ServiceLocator.Current.GetInstance<IContentEvents>();
-            events.LoadingChildren += Instance_LoadedChildren;
+            events.LoadedChildren += Instance_LoadedChildren;
             events.LoadedContent += Instance_LoadedContent;
         }
 
@@ -61,7 +62,11 @@ namespace Garveno.Translate
 
             // When the workspace holds a reference to this content under a different work ID, that
             // version is loaded in place of the requested one.
-            var contentlink = _workspace.References.FirstOrDefault(r => r.CompareToIgnoreWorkID(e.ContentLink));
+            ContentReference contentlink;
+            lock (_referencesLock)
+            {
+                contentlink = _workspace.References?.FirstOrDefault(r => r.CompareToIgnoreWorkID(e.ContentLink));
+            }
             if (contentlink == null || contentlink == e.ContentLink)
             {
                 return;
@@ -77,7 +82,10 @@ namespace Garveno.Translate
             {
                 // A reference to deleted content is dropped from the in-memory workspace; the
                 // change is not saved.
-                _workspace.References.Remove(contentlink);
+                lock (_referencesLock)
+                {
+                    _workspace.References.Remove(contentlink);
+                }
             }
         }
 
@@ -98,8 +106,12 @@ namespace Garveno.Translate
                 var item = e.ChildrenItems[i];
                 if (item != null)
                 {
-                    var contentlink = _workspace.References.FirstOrDefault(r => r.CompareToIgnoreWorkID(e.ContentLink));
-                    if (contentlink == null || contentlink == e.ContentLink)
+                    ContentReference contentlink;
+                    lock (_referencesLock)
+                    {
+                        contentlink = _workspace.References.FirstOrDefault(r => r.CompareToIgnoreWorkID(item.ContentLink));
+                    }
+                    if (contentlink == null || contentlink == item.ContentLink)
                     {
                         continue;
                     }
@@ -110,7 +122,10 @@ namespace Garveno.Translate
                     }
                     catch (ContentNotFoundException)
                     {
-                        _workspace.References.Remove(contentlink);
+                        lock (_referencesLock)
+                        {
+                            _workspace.References.Remove(contentlink);
+                        }
                     }
                 }
             }
