@@ -90,7 +90,7 @@ namespace Garveno.Translate
             job = new ScheduledJob();
             job.Name = "Translation background jobs";
             job.MethodName = "Execute";
-            job.TypeName = _typeName;
+            job.TypeName = _typeName.Replace("/", ".");
             job.AssemblyName = AssemblyName;
             job.IsStaticMethod = true;
             // With today's date as the next execution, the first run happens at the scheduler's

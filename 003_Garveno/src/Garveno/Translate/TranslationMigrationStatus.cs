@@ -29,8 +29,8 @@ namespace Garveno.Translate
     public class TranslationMigrationStatus
     {
         /// <summary>
-        /// Recorded on the registration and used for lookup; GetInstalledJob also tries the
-        /// dot-separated form.
+        /// Recorded on the registration in its dot-separated form; GetInstalledJob tries both
+        /// forms.
         /// </summary>
         private const string _typeName = "Garveno/Translate/TranslationProjectsJob";
         private static string _assemblyName = null;
@@ -83,7 +83,7 @@ namespace Garveno.Translate
             {
                 Name = "Translation job status migration",
                 MethodName = "Execute",
-                TypeName = _typeName,
+                TypeName = _typeName.Replace("/", "."),
                 AssemblyName = AssemblyName,
                 IsStaticMethod = true,
                 NextExecution = DateTime.Today,

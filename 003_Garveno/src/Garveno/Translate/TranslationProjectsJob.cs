@@ -50,7 +50,7 @@ namespace Garveno.Translate
         private const string FormatDate = "dd/MM/yyyy HH:mm";
 
         /// <summary>
-        /// Written with slashes; GetInstalledJob also tries the dotted form, so a registration
+        /// Registered in its dotted form; GetInstalledJob tries both forms, so a registration
         /// saved with either separator is found.
         /// </summary>
         private static string _typeName = "Garveno/Translate/TranslationProjectsJob";
@@ -108,7 +108,7 @@ namespace Garveno.Translate
             ScheduledJob job = new ScheduledJob {
                 Name = "Translation projects updater",
                 MethodName = "Execute",
-                TypeName = _typeName,
+                TypeName = _typeName.Replace("/", "."),
                 AssemblyName = AssemblyName,
                 IsStaticMethod = true,
                 NextExecution = DateTime.Today,
