@@ -43,7 +43,8 @@ namespace com.garnonex.service.Event {
                         // Deletion follows handling, so a message whose handling throws stays on
                         // the queue and can be received again.
                         queueSubscriberService.deleteMessage(message);
-                    } catch (Exception /*ignore*/) {
+                    } catch (Exception e) {
+                        Console.Error.WriteLine(e);
                     }
                     try {
                         // A five-second pause after each message, handled or not, so a batch of n
@@ -69,15 +70,9 @@ namespace com.garnonex.service.Event {
                 if (parameters.Length == 1 && parameters[0].ParameterType == theEvent.GetType()) {
                     Object[] mParams = new Object[1];
                     mParams[0] = theEvent;
-                    try
-                    {
-                        // Exceptions thrown by the receiver are swallowed here, so handleMessage
-                        // still returns normally and the message is deleted.
-                        method.Invoke(this.receiver, mParams);
-                    }
-                    catch (Exception /*ignore*/) 
-                    {
-                    }
+                    // Exceptions thrown by the receiver reach checkMessages, which logs them and
+                    // leaves the message on the queue.
+                    method.Invoke(this.receiver, mParams);
                     break;
                 }
             }
