@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
@@ -35,6 +36,7 @@ namespace Garveno.Translate
         private static string _typeName = "Garveno/Translate/TranslationBackgroundWorkJob";
         private static string _assemblyName = null;
         private static XmlSerializer _wrappedAssetSerializer;
+        private static readonly ConcurrentDictionary<Type, XmlSerializer> _assetSerializers = new ConcurrentDictionary<Type, XmlSerializer>();
 
         private static string AssemblyName
         {
@@ -321,8 +323,8 @@ namespace Garveno.Translate
 		{
 			// Block and Link types, and their arrays, are passed as extra types so nested blocks
 			// and links in the downloaded XML can be deserialized under any of the three root
-			// types.
-			var xs = new XmlSerializer(GetAssetXmlType(asset), new[] { typeof(Block), typeof(Block[]), typeof(Link), typeof(Link[]) });
+			// types. One serializer is built per root type and reused for later assets.
+			var xs = _assetSerializers.GetOrAdd(GetAssetXmlType(asset), t => new XmlSerializer(t, new[] { typeof(Block), typeof(Block[]), typeof(Link), typeof(Link[]) }));
 			string xml = asset.DownloadedXML;
 			// A leading U+FEFF byte order mark is removed before parsing, because XmlReader
 			// rejects text before the root element in a string source.
