@@ -1,3 +1,4 @@
+using System;
 using com.garnonex.model.enm;
 using com.garnonex.model.Event;
 using com.garnonex.model.Event.platform;
@@ -23,6 +24,14 @@ namespace Backend.Tests
             Assert.Equal(ContentType.Legal, back.getContentType());
             Assert.Equal(ev.getEventId(), back.getEventId());
             Assert.Equal("src", back.getSourceAccountId());
+        }
+
+        [Fact]
+        public void CreateDatesAreReadWithTheirZoneLabel()
+        {
+            Assert.Equal(new DateTime(2012, 3, 4, 18, 5, 9, 120), AbsEvent.dateTimeFromJavaXml("2012-03-04 13:05:09.120 EST").ToUniversalTime());
+            Assert.Equal(new DateTime(2012, 3, 4, 19, 5, 9, 120), AbsEvent.dateTimeFromJavaXml("2012-03-04 13:05:09.120 CST").ToUniversalTime());
+            Assert.Equal(new DateTime(2012, 3, 4, 13, 5, 9, 123), AbsEvent.dateTimeFromJavaXml("2012-03-04 13:05:09.123 XYZ"));
         }
 
         [Fact]

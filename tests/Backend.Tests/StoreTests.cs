@@ -38,6 +38,7 @@ namespace Backend.Tests
         [InlineData("\"ProjectName\": \"Docs\"", "store translationprojectliststore get 5")]
         [InlineData("\"Name\": \"Teaser\"", "store translationprojecteditorstore get 8")]
         [InlineData("\"Name\": \"Teaser\"", "store translationprojectstore post 8", "store projectassetliststore get 8 sv-SE")]
+        [InlineData("\"Name\": \"Start\"", "store translationprojectstore post 8", "store projectassetliststore get 8 sv-SE")]
         [InlineData("\"Name\": \"Start\"", "store translationprojecttreestore get -1;8")]
         [InlineData("\"Name\": \"For All Sites\"", "store translationprojectblocktreestore get -1;8")]
         [InlineData("\"Type\": \"Block\"", "store translationprojectstore post 8", "store translationprojectasseterrorlogsliststore get 0 10 Created desc {}")]
@@ -116,6 +117,7 @@ namespace Backend.Tests
             mended.Content.Items.Add(new ContentAreaItem { ContentLink = new ContentReference(6) });
             _host.Repository.Save(mended, SaveAction.Publish, AccessLevel.NoAccess);
             Assert.Contains("\"Error\": false", Program.Run(_host, "store translationprojectstore post 9;Sending"));
+            Assert.NotNull(_host.Repository.Get<TranslationProject>(new ContentReference(9)).SendDate);
             Assert.Contains("\"Error\": false", Program.Run(_host, "store translationprojectstore post 10;cancel"));
             Program.Run(_host, "job TranslationBackgroundWorkJob");
 
