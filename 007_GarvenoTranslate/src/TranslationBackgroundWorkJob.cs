@@ -331,13 +331,13 @@ namespace Garveno.Translate
 
         private static void SaveAfterImport(IContentRepository contentRepository, IContent content)
         {
-            var language = contentRepository.Save(content, EPiServer.DataAccess.SaveAction.Save | EPiServer.DataAccess.SaveAction.ForceCurrentVersion, EPiServer.Security.AccessLevel.NoAccess);
+            var savedVersion = contentRepository.Save(content, EPiServer.DataAccess.SaveAction.Save | EPiServer.DataAccess.SaveAction.ForceCurrentVersion, EPiServer.Security.AccessLevel.NoAccess);
 
             //Needed because else there will be two language versions after publish, to have only one approved version.
             var versionRepository = ServiceLocator.Current.GetInstance<IContentVersionRepository>();
             // The version that was just saved is marked as the common draft, so that publishing
             // later leaves only one version per language.
-            versionRepository.SetCommonDraft(language);
+            versionRepository.SetCommonDraft(savedVersion);
         }
 
         private static void DeserializeBlock(TranslationProjectAsset asset, BlockData blockData, LanguageSelector sourceLanguage, LanguageSelector targetLanguage)

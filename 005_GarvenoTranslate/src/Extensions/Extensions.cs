@@ -61,17 +61,17 @@ namespace Garveno.Translate.Extensions
                     ContentReference cr = new ContentReference(block.Id);
                     IContentRepository _cr = ServiceLocator.Current.GetInstance<IContentRepository>();
                     BlockData cd = _cr.Get<BlockData>(cr, sourceLanguage);
-                    BlockData translattedVersion;
-                    _cr.TryGet<BlockData>(cr, targetLanguage, out translattedVersion);
+                    BlockData translatedVersion;
+                    _cr.TryGet<BlockData>(cr, targetLanguage, out translatedVersion);
 
                     // A missing target language branch is created first so there is something to
                     // clone and save.
-                    if (translattedVersion == null)
+                    if (translatedVersion == null)
                     {
-                        translattedVersion = _cr.CreateLanguageBranch<BlockData>(cr, targetLanguage);
+                        translatedVersion = _cr.CreateLanguageBranch<BlockData>(cr, targetLanguage);
                     }
 
-                    var blockToTranslate = translattedVersion.CreateWritableClone();
+                    var blockToTranslate = translatedVersion.CreateWritableClone();
 
 
                     if (block.Properties.Property != null)

@@ -103,11 +103,11 @@ namespace com.garnonex.provider {
                 
                 if (!string.IsNullOrEmpty(strAccount) && !strAccount.Contains(this.xmlKeySignature)) {
                    
-                    DataContractJsonSerializer deseralizer = new DataContractJsonSerializer(typeof(AccountKey));
+                    DataContractJsonSerializer deserializer = new DataContractJsonSerializer(typeof(AccountKey));
                     // UTF-16 bytes are used so that the JSON reader detects them as Unicode text.
                     using (MemoryStream ms = new MemoryStream(System.Text.Encoding.Unicode.GetBytes(strAccount)))
                     {
-                        AccountKey theAccountJsonKey = (AccountKey)deseralizer.ReadObject(ms);
+                        AccountKey theAccountJsonKey = (AccountKey)deserializer.ReadObject(ms);
                         // The encoding key is attached before the subclass builds the account from
                         // the key.
                         theAccountJsonKey.setDecodingKey(this.encodingKey);
