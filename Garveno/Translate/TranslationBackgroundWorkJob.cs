@@ -98,7 +98,7 @@ namespace Garveno.Translate
             // With today's date as the next execution, the first run happens at the scheduler's
             // next check.
             job.NextExecution = DateTime.Today;
-            job.IntervalType = (ScheduledIntervalType)6;
+            job.IntervalType = ScheduledIntervalType.Weeks;
             job.IntervalLength = 5;
             job.IsEnabled = true;
             scheduledJobRepository.Save(job);

@@ -377,9 +377,9 @@ namespace Garveno.Translate.Helpers
                     //Update Asset status
                     if (projectAsset != null)
                     {
-                        // When the stored project status is 8, the asset is set to Cancelled
+                        // When the stored project is cancelled, the asset is set to Cancelled
                         // whatever status was requested.
-                        if (mtProject.Status == 8)
+                        if (mtProject.Status == (int)ProjectEnum.Cancelled)
                         {
                             projectAsset.AssetStatus = AssetEnum.Cancelled;
 
