@@ -105,6 +105,20 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void BlockHoldingAnotherBlockIsSentAndTranslatedWithIt()
+        {
+            Assert.Equal("9_9", Program.Run(_host, "new BlockData 3 Outer Text=Outer"));
+            var outer = (BlockData)_host.Repository.Get<BlockData>(new ContentReference(9)).CreateWritableClone();
+            var area = new ContentArea();
+            area.Items.Add(new ContentAreaItem { ContentLink = new ContentReference(7) });
+            outer.Property.Add("Blocks", new PropertyContentArea { Name = "Blocks", Value = area, IsLanguageSpecific = true });
+            _host.Repository.Save((IContent)outer, SaveAction.Publish, AccessLevel.NoAccess);
+            Program.Run(_host, "new TranslationProject 5 Nested SourceLanguage=en TargetLanguages=sv ProviderId=provider-1 EndDate=2030-02-01 Content=7,9");
+            Program.Run(_host, "store translationprojectstore post 10");
+            Assert.Contains("1 downloads (with 2 assets unwrapped)", Program.Run(_host, "job TranslationProjectsJob"));
+        }
+
+        [Fact]
         public void RefusedSendStaysEditableAndResubmittedSendGoesOutButCancelledProjectDoesNot()
         {
             Program.Run(_host, "new TranslationProject 5 Empty SourceLanguage=en TargetLanguages=sv ProviderId=provider-1 EndDate=2030-02-01");
