@@ -27,6 +27,11 @@ namespace Backend.Tests
             public void receiveEvent(SubmitAssetTask ev) { Received.Add(ev); }
         }
 
+        public class FailingProducerSide : ProducerReceiver
+        {
+            public void receiveEvent(SubmitAssetTask ev) { throw new InvalidOperationException("not ready"); }
+        }
+
         private static string NewFolder()
         {
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "garnonex-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -68,7 +73,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void SubmitAssetTaskSentByProviderReachesProducerReceiver()
+        public void SubmitAssetTaskSentByProviderReachesProducerReceiverAfterAFailedHandling()
         {
             string root = NewFolder();
             string queueAccount = AccountXml("producer-queue");
@@ -82,6 +87,7 @@ namespace Backend.Tests
             ev.setAssetTaskId("task-1");
             sender.sendEvent(ev, source);
 
+            new ProducerEventListener(new SourceAccountProvider(queueAccount), new QueueSubscriberService(root), new FailingProducerSide()).checkMessages(10);
             var receiver = new ProducerSide();
             new ProducerEventListener(new SourceAccountProvider(queueAccount), new QueueSubscriberService(root), receiver).checkMessages(10);
 
