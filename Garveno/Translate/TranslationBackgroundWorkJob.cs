@@ -281,10 +281,10 @@ namespace Garveno.Translate
                 }
                 else if (typeof(BlockData).IsAssignableFrom(property.PropertyType) || property.PropertyType.IsSubclassOf(typeof(BlockData)))
                 {
-                    ContentData sourceCustamPropertyValue = sourceContent[property.Name] as ContentData;
-                    ContentData destinationCustamPropertyValue = destinationContentData[property.Name] as ContentData;
+                    ContentData sourceCustomPropertyValue = sourceContent[property.Name] as ContentData;
+                    ContentData destinationCustomPropertyValue = destinationContentData[property.Name] as ContentData;
 
-                    if (sourceCustamPropertyValue == null || destinationCustamPropertyValue == null)
+                    if (sourceCustomPropertyValue == null || destinationCustomPropertyValue == null)
                     {
                         LogHelper.GetLogger().LogInfo("Failed to get block data as property when creating copy of source language branch");
                         continue;
@@ -292,7 +292,7 @@ namespace Garveno.Translate
 
                     ContentData writablePropertyValue = writeable[property.Name] as ContentData;
 
-                    CreateLanguageBranchAndCopy(sourceCustamPropertyValue, destinationCustamPropertyValue, writablePropertyValue);
+                    CreateLanguageBranchAndCopy(sourceCustomPropertyValue, destinationCustomPropertyValue, writablePropertyValue);
                 }
             }
         }

@@ -191,7 +191,7 @@ namespace Garveno.Translate.Helpers
 
             var logger = LogHelper.GetLogger();
             IContentRepository contentRepository = EPiServer.ServiceLocation.ServiceLocator.Current.GetInstance<IContentRepository>();
-            var pagePropertiesPropertys = new List<PagePropertiesProperty>();
+            var pagePropertiesProperties = new List<PagePropertiesProperty>();
             try
             {
                 foreach (var p in propertyList)
@@ -237,7 +237,7 @@ namespace Garveno.Translate.Helpers
                         var pagePropertiesPropertyList = GetPropertiesList(content[p.Name] as ContentData, parentContentId, langID, blocksToBeTranslated, parentPropertyName + p.Name + ".", logPropertyExcludeReason);
                         if (pagePropertiesPropertyList != null && pagePropertiesPropertyList.Count > 0)
                         {
-                            pagePropertiesPropertys.AddRange(pagePropertiesPropertyList);
+                            pagePropertiesProperties.AddRange(pagePropertiesPropertyList);
                         }
                     }
                     else
@@ -266,7 +266,7 @@ namespace Garveno.Translate.Helpers
                                 // added.
                                 if (pagePropertiesProperty.Data != null)
                                 {
-                                    pagePropertiesPropertys.Add(pagePropertiesProperty);
+                                    pagePropertiesProperties.Add(pagePropertiesProperty);
 
                                     // build block list
                                     var propertyList1 = pagePropertiesProperty.Data as XmlNode[];
@@ -341,7 +341,7 @@ namespace Garveno.Translate.Helpers
                     }
                 }
                 // Return the properties or nothing
-                return pagePropertiesPropertys.Count > 0 ? pagePropertiesPropertys : null;
+                return pagePropertiesProperties.Count > 0 ? pagePropertiesProperties : null;
             }
             catch (Exception ex)
             {
