@@ -142,11 +142,13 @@ namespace Garveno.Translate
 						// Create and add block model
 						if (blockProperties != null)
 						{
-							// Create asset id for block
-							var referredAssets = contentRefToAssetIdDictionary.Where(c => blocksOfBlockreferenced.Any(b => b.ID == c.Key)).Select(c => c.Value).ToList();
+							// Create asset id for block; nested blocks are mapped before the references
+							// are listed, so they are included in this block's referenced assets
 							var assetId = Guid.NewGuid().ToString().ToLower();
-							StoreAssetMap(translationProject, blockContentRef, targetLanguage, assetId, referredAssets);
 							contentRefToAssetIdDictionary.Add(blockContentRef.ID, assetId);
+							var nestedAssets = GetAssetsFromBlocks(translationProject, sourceLanguage, targetLanguage, contentRefToAssetIdDictionary, blocksOfBlockreferenced);
+							var referredAssets = contentRefToAssetIdDictionary.Where(c => c.Key != blockContentRef.ID && blocksOfBlockreferenced.Any(b => b.ID == c.Key)).Select(c => c.Value).ToList();
+							StoreAssetMap(translationProject, blockContentRef, targetLanguage, assetId, referredAssets);
 
 							try
 							{
@@ -164,7 +166,7 @@ namespace Garveno.Translate
 
 							// Nested block assets are appended after their parent's asset. Because
 							// the parent id is already recorded, they cannot lead back to it.
-							assets.AddRange(GetAssetsFromBlocks(translationProject, sourceLanguage, targetLanguage, contentRefToAssetIdDictionary, blocksOfBlockreferenced));
+							assets.AddRange(nestedAssets);
 						}
 					}
 				}

@@ -32,7 +32,7 @@ namespace Garveno.Translate
         /// Recorded on the registration in its dot-separated form; GetInstalledJob tries both
         /// forms.
         /// </summary>
-        private const string _typeName = "Garveno/Translate/TranslationProjectsJob";
+        private const string _typeName = "Garveno/Translate/TranslationMigrationStatus";
         private static string _assemblyName = null;
         private static FenbeRio.Common.Services.GarvenoLogService _garvenoLogService = ConnectorHelper.GetGarvenoLogService();
         private static string AssemblyName

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using SyneRex.ContentApi.Models;
+using SyneRex.ContentApi.Repositories;
 using SyneRex.ContentApi.Services;
 using TranslationPlatform;
 using Xunit;
@@ -36,6 +37,7 @@ namespace Backend.Tests
             var source = Encoding.UTF8.GetBytes("<Page Id=\"5\" Name=\"Start\" />");
 
             var file = await service.PostSourceFile(token, new SourceFile { JobId = job.JobId, Filename = "Start.xml" }, source, storageOption, null);
+            Assert.Equal(file.FileId, ((SourceFile)await new ContentApiRepository(_server.RestUrl).FmsPostSourceFile(file, source)).FileId);
             var added = await service.PostRequestAddFile(token, job.JobId, new CreateRequestFile
             {
                 RequestName = "Start", SourceNativeId = "5", SourceNativeLanguageCode = "en", TargetNativeLanguageCodes = new[] { "fr" }.ToList(), FmsFileId = file.FileId

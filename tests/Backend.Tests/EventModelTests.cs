@@ -1,8 +1,10 @@
 using System;
+using com.garnonex.model;
 using com.garnonex.model.enm;
 using com.garnonex.model.Event;
 using com.garnonex.model.Event.platform;
 using com.garnonex.model.Event.producer;
+using com.garnonex.service.Event.stubs;
 using Xunit;
 
 namespace Backend.Tests
@@ -77,6 +79,14 @@ namespace Backend.Tests
             Assert.NotEqual("secret", key.privateKey);
             key.setDecodingKey("k");
             Assert.Equal("secret", key.decodedPrivateKey());
+        }
+
+        [Fact]
+        public void ConnectionContextLoadFromAMissingFolderFails()
+        {
+            var context = new ConnectionContext();
+            context.setConnectionContextPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N")));
+            Assert.Contains("Can't find the ConnectionContext Folder", Assert.Throws<ConnectorException>(() => context.load()).Message);
         }
     }
 }

@@ -8,6 +8,7 @@ using com.garnonex.queue.service;
 using com.garnonex.service.Event;
 using EPiServer;
 using EPiServer.Core;
+using EPiServer.DataAbstraction;
 using EPiServer.DataAccess;
 using EPiServer.Security;
 using Garveno.Translate;
@@ -116,6 +117,28 @@ namespace Backend.Tests
             Program.Run(_host, "new TranslationProject 5 Nested SourceLanguage=en TargetLanguages=sv ProviderId=provider-1 EndDate=2030-02-01 Content=7,9");
             Program.Run(_host, "store translationprojectstore post 10");
             Assert.Contains("1 downloads (with 2 assets unwrapped)", Program.Run(_host, "job TranslationProjectsJob"));
+        }
+
+        [Fact]
+        public void ProjectBeingSentIsNotDeletedButASentProjectIs()
+        {
+            Program.Run(_host, "new TranslationProject 5 Sending SourceLanguage=en TargetLanguages=sv ProviderId=provider-1 EndDate=2030-02-01 Content=6 IsSending=true JobId=job-1");
+            Assert.Contains("it is being send", Program.Run(_host, "store publishprojectstore delete 9"));
+            Program.Run(_host, "store translationprojectstore post 8");
+            Assert.Contains("\"Error\": false", Program.Run(_host, "store publishprojectstore delete 8"));
+            var projects = Program.Run(_host, "store translationprojectliststore get 5");
+            Assert.Matches("\"ProjectName\": \"Docs\",\\s*\"Status\": \"Cancelled\"", projects);
+            Assert.Matches("\"ProjectName\": \"Sending\",\\s*\"Status\": \"Draft\"", projects);
+        }
+
+        [Fact]
+        public void MigrationJobIsRegisteredAndRemovedApartFromTheProjectsJob()
+        {
+            var jobs = _host.Container.GetInstance<IScheduledJobRepository>();
+            TranslationMigrationStatus.Install();
+            Assert.Contains(jobs.List(), j => j.TypeName == "Garveno.Translate.TranslationMigrationStatus");
+            TranslationMigrationStatus.Uninstall();
+            Assert.Contains(jobs.List(), j => j.TypeName == "Garveno.Translate.TranslationProjectsJob");
         }
 
         [Fact]

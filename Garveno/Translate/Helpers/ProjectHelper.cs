@@ -462,20 +462,21 @@ namespace Garveno.Translate.Helpers
                 }
 
                 _instanceContentApiService = new ContentApiService(_apiSetting, _garvenoLogService);
+                ServiceHelper.SetApiSetting(_apiSetting);
                 var statusUpdates = await ServiceHelper.GetProjectStatues();
 
                 // Picks the newest status update for this project's JobId by UpdateTime. It is
                 // null when no update has arrived yet.
                 var statusUpdatesLatest = statusUpdates.Where(x => x.JobId == project.JobId).OrderByDescending(x => x.UpdateTime).FirstOrDefault();
 
-                // With no update yet and IsSending set, only the error message is recorded. Either
-                // branch goes on to the save below, so the project ends as Cancelled even when the
-                // error is set.
+                // With no update yet and IsSending set, the error is returned and the project is
+                // left as it is.
                 if (statusUpdatesLatest == null && project.IsSending)
                 {
                     resultmodel.Error = true;
                     resultmodel.ErrorMessage = "Can not delete the translation job because the it is being send to translation provider. Please try soon!";
                     logger.LogDebug("CancelAsync: Can not delete the translation job " + project.JobId + " because the it is being sent to translation provider. Please try soon!");
+                    return resultmodel;
                 }
                 else
                     await _instanceContentApiService.DeleteTransactionJob(_apiSetting.AuthProvider, project.JobId).ConfigureAwait(false);

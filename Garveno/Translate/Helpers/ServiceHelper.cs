@@ -1431,7 +1431,7 @@ namespace Garveno.Translate.Helpers
         private static async Task<TranslationRequest> RequestAdd(string jobId, CreateRequestFile requestFile, IMyLogger logger)
         {
             // Registers an uploaded file as a request with WordCount 0. A null response is logged
-            // as an error and an exception only at debug level; both return null.
+            // as an error and returns null; an exception is logged at debug level and rethrown.
             var strMsg = "Request add file for JobId " + jobId;
             logger.LogDebug(strMsg);
             CreateRequestFileAndKeyValue request = new CreateRequestFileAndKeyValue
@@ -1461,7 +1461,7 @@ namespace Garveno.Translate.Helpers
             catch (Exception ex)
             {
                 logger.LogDebug(string.Format("SendJobToContentApi:: Error: Could not post request to add translation file for JobId/asset: {0}/{1}, Caused: {2}", jobId, request.SourceNativeId, ex));
-                return null;
+                throw;
             }
         }
         private static async Task<TranslationRequest> RequestAddFile(string jobId, CreateRequestFile request, IMyLogger logger)
@@ -1485,7 +1485,7 @@ namespace Garveno.Translate.Helpers
             catch (Exception ex)
             {
                 logger.LogDebug(string.Format("SendJobToContentApi:: Error: Could not post request to add translation file for JobId/asset: {0}/{1}, fileId: {2}, Caused: {3}", jobId, request.SourceNativeId, request.FmsFileId, ex));
-                return null;
+                throw;
             }
         }
         private static async Task<CreateRequestFile> UploadAssetSourceFile(string jobId, SendProjectAssetModel asset, SendProjectModel sendProjectModel, string sourceLanguage, string[] targetLanguages,

@@ -485,8 +485,7 @@ namespace SyneRex.ContentApi.Repositories
         }
 
         /// <summary>
-        /// Returns the raw HttpResponseMessage, not the deserialized SourceFile; result is assigned
-        /// but never returned.
+        /// Returns the SourceFile that the file store answers.
         /// </summary>
         public async Task<object> FmsPostSourceFile(SourceFile sourceFileInfo, byte[] sourceFile)
         {
@@ -534,7 +533,7 @@ namespace SyneRex.ContentApi.Repositories
                         $"{sourceFileInfo.FmsUploadUrl} failed with a status code : {response.StatusCode} and response content: {message}");
                 }
 
-                return response;
+                return result;
             }
             catch (Exception ex)
             {

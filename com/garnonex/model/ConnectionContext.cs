@@ -72,8 +72,7 @@ namespace com.garnonex.model
             string rootFolder = getRootFolder();
             string xmlFileName = "connectionContext.xml";
 
-            // Any failure, including a missing root folder, is swallowed, so connectionParms keeps
-            // its previous value, possibly null, and callers get no error.
+            // Any failure, including a missing root folder, reaches the caller as a ConnectorException.
             try
             {
                 if (Directory.Exists(rootFolder))
@@ -127,8 +126,9 @@ namespace com.garnonex.model
                     throw new ConnectorException("Can\'t find the ConnectionContext Folder: " + rootFolder);
                 } 
             }
-            catch (Exception)
+            catch (Exception e) when (!(e is ConnectorException))
             {
+                throw new ConnectorException("Can\'t load the ConnectionContext from " + rootFolder + xmlFileName + ": " + e.Message);
             }
         }
 

@@ -16,13 +16,13 @@ namespace FenbeRio.EPiServer.Workspace.Models
         public ReadProjectModel()
         {
             HandleResults = new List<HandleResult>();
-            Pages = new List<ReadProjectPropertyModel>();
+            Pages = new List<ReadProjectPageModel>();
         }
 
         /// <summary>
-        /// Holds ReadProjectPropertyModel entries directly rather than ReadProjectPageModel groups.
+        /// Each page's properties, grouped under its page ID.
         /// </summary>
-        public List<ReadProjectPropertyModel> Pages { get; set; }
+        public List<ReadProjectPageModel> Pages { get; set; }
 
         /// <summary>
         /// Gets or sets the language.
